@@ -1,0 +1,40 @@
+namespace Talvovik.Common.Utils
+{
+    /// <summary>
+    /// Motion task groups.
+    /// </summary>
+    public static class MotionTaskGroups
+    {
+        /// <summary>
+        /// The generalGROU P_ GROUP.
+        /// </summary>
+        public const string GENERAL_GROUP = "Motion";
+
+        /// <summary>
+        /// The gantryXMOTIO n_ GROUP.
+        /// </summary>
+        public const string XMOTION_GROUP = "XMotion";
+
+        /// <summary>
+        /// The gantryYMOTIO n_ GROUP.
+        /// </summary>
+        public const string YMOTION_GROUP = "YMotion";
+
+        /// <summary>
+        /// The gantryXYMOTIO n_ GROUP.
+        /// </summary>
+        public const string XYMOTION_GROUP = "XYMotion";
+
+        /// <summary>
+        /// Group names are matched as exact strings, so renaming one changes which group a task
+        /// falls into.
+        /// </summary>
+        public const string POLYGONMOTION_GROUP = "PolygonMotion";
+
+        /// <summary>
+        /// These two values contain spaces, unlike the other groups above.
+        /// </summary>
+        public const string BALLMOTION_GROUP = "Ball Positions";
+        public const string BALLMOTION_POINTS = "Ball Points";
+    }
+}
