@@ -67,6 +67,14 @@ namespace Talvovik.Common.Geometry
             return new BoundingBox(this);
         }
 
+        public virtual void AddPoints(Point3DList list)
+        {
+            foreach (Point3D p in list)
+            {
+                this.AddPoint(p);
+            }
+        }
+
         /// <summary>
         /// Grows this box to cover both corners of the other box. Union with an empty box would add
         /// its float.MaxValue and float.MinValue corners as points.

@@ -3,16 +3,6 @@ using System.Drawing;
 namespace Talvovik.Common.Geometry
 {
     /// <summary>
-    /// Where a value falls relative to a min/max range.
-    /// </summary>
-    public enum LimitMinMaxState
-    {
-        InLimit,
-        AboveMax,
-        BelowMin
-    }
-
-    /// <summary>
     /// Axis-aligned box with point tests and XY-only containment for 2D screen points.
     /// </summary>
     public interface IBoundingBox

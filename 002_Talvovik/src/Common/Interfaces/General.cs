@@ -113,6 +113,13 @@ namespace Talvovik.Common.Interfaces
         event OnEntityActionEventHandler<T> OnChildrenAdded;
     }
 
+    /// <summary>
+    /// A list that notifies when children are added or removed.
+    /// </summary>
+    public interface IChildrenNotifierList<T> : IList<T>, IChildrenNotifier<T>
+    {
+    }
+
 	public interface IOverridingCommand : ICommand
 	{
 		bool IsActive { get; }

@@ -1,0 +1,11 @@
+using System;
+
+namespace Talvovik.Common.Utils
+{
+    /// <summary>
+    /// Carries a system watcher event.
+    /// </summary>
+    public class SystemWatcherEventArgs : EventArgs
+    {
+    }
+}
