@@ -108,7 +108,7 @@ namespace RS232CommuicationProviders
         void m_errorReceivedEventHandler(object sender, SerialErrorReceivedEventArgs e)
         {
             if (m_log != null)
-                m_log.Log(Logger.Severity.ERROR, e.EventType.ToString());
+                m_log.Log(Logger.Severity.Error, e.EventType.ToString());
         }
 
         /// <summary>
@@ -130,19 +130,24 @@ namespace RS232CommuicationProviders
                 m_com.Encoding = Encoding.ASCII;
 
 
-                m_com.ReceivedBytesThreshold = 1;
+                // 1 is the default; Mono's setter throws, so it is set only where it differs.
+                if (m_com.ReceivedBytesThreshold != 1)
+                    m_com.ReceivedBytesThreshold = 1;
 
                 m_com.Open();
                 m_portName = portName;
                 if (log != null)
-                    log.Log(Logger.Severity.INFORMATIONAL, string.Format("*******  Before Check Response of Port: {0}", portName));
+                    log.Log(Logger.Severity.Info, string.Format("*******  Before Check Response of Port: {0}", portName));
                 // The probe runs before DataReceived is attached, so the reply is consumed here
                 // and is not passed to the handler.
                 CheckResponse();
 
                 m_com.DataReceived += m_serialDataReceivedEventHandler;
+                // Mono never raises DataReceived: there the handler is called from a polling thread.
+                if (m_serialDataReceivedEventHandler != null && Type.GetType("Mono.Runtime") != null)
+                    StartDataReceivedPolling(m_com);
                 if (log != null)
-                    log.Log(Logger.Severity.INFORMATIONAL, string.Format("*******  After Check Response of Port: {0}", portName));
+                    log.Log(Logger.Severity.Info, string.Format("*******  After Check Response of Port: {0}", portName));
             }
             catch (Exception ex)
             {
@@ -156,6 +161,33 @@ namespace RS232CommuicationProviders
             m_com.ReadTimeout = READ_TIMEOUT;
 
         }
+        /// <summary>
+        /// Calls the DataReceived handler, one call at a time, whenever bytes wait in the port, until
+        /// the port is closed or replaced.
+        /// </summary>
+        private void StartDataReceivedPolling(SerialPort port)
+        {
+            Thread poller = new Thread(() =>
+            {
+                try
+                {
+                    while (m_com == port && port.IsOpen)
+                    {
+                        if (port.BytesToRead > 0)
+                            m_serialDataReceivedEventHandler(port, null);
+                        else
+                            Thread.Sleep(5);
+                    }
+                }
+                catch (Exception)
+                {
+                    // The port was closed under the poller.
+                }
+            });
+            poller.IsBackground = true;
+            poller.Start();
+        }
+
         /// <summary>
         /// "Auto" tries each enumerated port in order and keeps the first one that answers the
         /// probe. Every port that fails is closed before the next is tried.
@@ -204,7 +236,7 @@ namespace RS232CommuicationProviders
                 {
                     CloseSerialPort();
                     if (m_log != null)
-                        m_log.Log(Logger.Severity.ERROR, string.Format("Failed to connect with com port: {0}", portName));
+                        m_log.Log(Logger.Severity.Error, string.Format("Failed to connect with com port: {0}", portName));
                     throw new RS232CommunicationProviderException(ex);
                 }
             }
@@ -250,7 +282,7 @@ namespace RS232CommuicationProviders
             catch (Exception ex)
             {
                 exception = ex;
-                m_log.Log(Logger.Severity.ERROR, string.Format("exception on TryToSendCommand (port {0}) {1}", m_portName, response));
+                m_log.Log(Logger.Severity.Error, string.Format("exception on TryToSendCommand (port {0}) {1}", m_portName, response));
 
                 if (m_com.IsOpen)
                 {
@@ -321,7 +353,7 @@ namespace RS232CommuicationProviders
                 {
                     // responseBuffer is always still empty at this point, because ReadTo threw
                     // before it was assigned.
-                    m_log.Log(Logger.Severity.INFORMATIONAL, string.Format("Bad or No response from the BRALANIA controller. Response should be '{0}' and not '{1}'.", response, responseBuffer));
+                    m_log.Log(Logger.Severity.Info, string.Format("Bad or No response from the BRALANIA controller. Response should be '{0}' and not '{1}'.", response, responseBuffer));
                     throw;
                 }
             }
@@ -394,7 +426,7 @@ namespace RS232CommuicationProviders
                 catch(Exception ex)
                 {
                     exception = ex;
-                    m_log.Log(Logger.Severity.ERROR, string.Format("exception on SendCommandAndTakeDataNoBug (port {0}) {1}", m_portName,response));
+                    m_log.Log(Logger.Severity.Error, string.Format("exception on SendCommandAndTakeDataNoBug (port {0}) {1}", m_portName,response));
                     if (m_com.IsOpen)
                     {
                         m_com.Close();
@@ -457,7 +489,7 @@ namespace RS232CommuicationProviders
                 catch(Exception ex)
                 {
                     exception = ex;
-                    m_log.Log(Logger.Severity.ERROR, string.Format("exception on SendCommandAndTakeData (port {0}) {1}", m_portName,response));
+                    m_log.Log(Logger.Severity.Error, string.Format("exception on SendCommandAndTakeData (port {0}) {1}", m_portName,response));
                     if (m_com.IsOpen)
                     {
                         m_com.Close();
@@ -495,7 +527,7 @@ namespace RS232CommuicationProviders
                 }
                 catch (Exception ex)
                 {
-                    m_log.Log(Logger.Severity.ERROR, string.Format("exception: {0}", ex.ToString()));
+                    m_log.Log(Logger.Severity.Error, string.Format("exception: {0}", ex.ToString()));
                     continue;
                 }
                 return;
@@ -532,7 +564,7 @@ namespace RS232CommuicationProviders
                     {
                         OpenSerialPort(m_portName, m_log);
                         Thread.Sleep(20);
-                        m_log.Log(Logger.Severity.INFORMATIONAL, string.Format("SendRecieve, reopen port:{0}", m_portName));
+                        m_log.Log(Logger.Severity.Info, string.Format("SendRecieve, reopen port:{0}", m_portName));
                     }
                     
                     for (tryIndex = 0; tryIndex < RESEND_ATTEMPTS; tryIndex++)
@@ -550,7 +582,7 @@ namespace RS232CommuicationProviders
                         if (respBuffer == "?")
                         {
                             isBufferSizeErr = true;
-                            m_log.Log(Logger.Severity.ERROR, string.Format("read ???"));
+                            m_log.Log(Logger.Severity.Error, string.Format("read ???"));
                         }
                         else if (respBuffer == "")
                         {
@@ -604,7 +636,7 @@ namespace RS232CommuicationProviders
                 catch (Exception ex)
                 {
                     exception = ex;
-                    m_log.Log(Logger.Severity.ERROR, string.Format("exception on SendRecieve:[{2}]  (port {0}) {1}", m_portName, response,ex.ToString()));
+                    m_log.Log(Logger.Severity.Error, string.Format("exception on SendRecieve:[{2}]  (port {0}) {1}", m_portName, response,ex.ToString()));
 
                     // HResult values are compared directly here. One value reopens the port
                     // without closing it first, and two others leave the current port open and

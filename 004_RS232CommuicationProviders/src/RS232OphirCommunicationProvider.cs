@@ -72,7 +72,7 @@ namespace RS232CommuicationProviders
         void m_errorReceivedEventHandler(object sender, SerialErrorReceivedEventArgs e)
         {
             if (m_log != null)
-                m_log.Log(Logger.Severity.ERROR, e.EventType.ToString());
+                m_log.Log(Logger.Severity.Error, e.EventType.ToString());
         }
 
         public void OpenSerialPort(string portName, ILog log)
@@ -89,24 +89,26 @@ namespace RS232CommuicationProviders
                 m_com.Encoding = Encoding.ASCII;
 
 
-                m_com.ReceivedBytesThreshold = 1;
+                // 1 is the default; Mono's setter throws, so it is set only where it differs.
+                if (m_com.ReceivedBytesThreshold != 1)
+                    m_com.ReceivedBytesThreshold = 1;
 
                 m_com.Open();
                 m_portName = portName;
                 if (log != null)
-                    log.Log(Logger.Severity.INFORMATIONAL, string.Format("*******  Before Check Response of Port: {0}", portName));
+                    log.Log(Logger.Severity.Info, string.Format("*******  Before Check Response of Port: {0}", portName));
                 // A reply that does not start with "*" returns early without throwing. No data
                 // handler is attached and the read timeout stays at 50 ms, yet the caller still
                 // records the port as connected.
                 if (!CheckResponse())
                 {
                     if (log != null)
-                        log.Log(Logger.Severity.INFORMATIONAL, string.Format("*******  After Check Response of Port: {0}", portName));
+                        log.Log(Logger.Severity.Info, string.Format("*******  After Check Response of Port: {0}", portName));
                     return;
                 }
                 m_com.DataReceived += m_serialDataReceivedEventHandler;
                 if (log != null)
-                    log.Log(Logger.Severity.INFORMATIONAL, string.Format("*******  After Check Response of Port: {0}", portName));
+                    log.Log(Logger.Severity.Info, string.Format("*******  After Check Response of Port: {0}", portName));
             }
             catch (Exception ex)
             {
@@ -166,7 +168,7 @@ namespace RS232CommuicationProviders
                 {
                     CloseSerialPort();
                     if (m_log != null)
-                        m_log.Log(Logger.Severity.ERROR, string.Format("Failed to connect with com port: {0}", portName));
+                        m_log.Log(Logger.Severity.Error, string.Format("Failed to connect with com port: {0}", portName));
                     throw new RS232CommunicationProviderException(ex);
                 }
             }
@@ -212,7 +214,7 @@ namespace RS232CommuicationProviders
                 }
                 catch (Exception)
                 {
-                    m_log.Log(Logger.Severity.INFORMATIONAL, string.Format("Bad or No response from the Ophir Device. "));
+                    m_log.Log(Logger.Severity.Info, string.Format("Bad or No response from the Ophir Device. "));
                     throw;
                 }
             }

@@ -25,11 +25,4 @@ namespace RS232CommuicationProviders
 
         public string SentCommand => m_sentCommand;
     }
-
-    /// <summary>
-    /// The argument name does not matter; the data holds counts, not a percentage.
-    /// </summary>
-    public delegate void ReceivedPacketsEventHandler(
-        Object sender,
-        ReceivedPacketsEventArgs newPercentage);
 }
