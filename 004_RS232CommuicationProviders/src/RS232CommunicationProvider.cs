@@ -130,8 +130,8 @@ namespace RS232CommuicationProviders
                 m_com.Encoding = Encoding.ASCII;
 
 
-                // 1 is the default; Mono's setter throws, so it is set only where it differs.
-                if (m_com.ReceivedBytesThreshold != 1)
+                // Mono does not implement the threshold (its accessors throw); 1 is its default anyway.
+                if (Type.GetType("Mono.Runtime") == null)
                     m_com.ReceivedBytesThreshold = 1;
 
                 m_com.Open();
