@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Threading;
+using RS232CommuicationProviders;
+using Xunit;
+
+namespace Talvovik.Tests.Rs232
+{
+    /// <summary>R7: the acquisition board; its data sets arrive through the constructor's callback.</summary>
+    public class BralaniaTests
+    {
+        readonly List<IBralaniaAtcaSerializer> m_results = new List<IBralaniaAtcaSerializer>();
+        readonly List<byte> m_types = new List<byte>();
+        readonly AutoResetEvent m_ready = new AutoResetEvent(false);
+
+        void OnReady(IBralaniaAtcaSerializer serializer, byte dataType)
+        {
+            lock (m_results)
+            {
+                m_results.Add(serializer);
+                m_types.Add(dataType);
+            }
+            m_ready.Set();
+        }
+
+        string Next()
+        {
+            Assert.True(m_ready.WaitOne(5000), "no data set arrived");
+            lock (m_results)
+                return m_results[m_results.Count - 1].GetSerializationString();
+        }
+
+        [Fact]
+        public void ConfiguresAcquiresAndDeliversDataSets()
+        {
+            using (var device = new SerialDevice("BRALANIA"))
+            {
+                var board = new BRALANIAController(OnReady, SerialDevice.OpenLogger());
+                var packets = new List<ReceivedPacketsEventArgs>();
+                board.PacketsReceived += args => { lock (packets) packets.Add(args); };
+                board.OpenSerialPort(device.Port);
+
+                Assert.Equal("", board.GetControllerVersion());
+                Assert.Equal("3.5", Next());
+
+                board.SetGain(7);
+                board.SetLinesNumber(2);
+                board.SetPercentOfPeaks(50);
+                board.SetDilute(300);
+                board.SetReadyToDataAcquisition();
+                string lines = Next();
+                // 2 lines of 5 detectors: detector 3 of line 2 has stamp 2003, 0.307 V (gain 7), 12.5 mm/s
+                Assert.Contains("2,3,2003,0.307,12.5,1", lines);
+                Assert.Equal(1 + 2 * 5, lines.Trim().Split('\n').Length);
+
+                board.GetRawData(false, 4, 100);
+                string raw = Next();
+                Assert.Contains("3,2,2,0.102,1", raw);
+                Assert.Equal(BralaniaManagementCommunicationProvider.RawDataSerializerType, m_types[m_types.Count - 1]);
+
+                board.GetDataReferenceSignal();
+                Assert.Equal("1234", Next());
+                board.StopAcquisition();
+                Assert.Equal("12.5", Next());
+                lock (packets)
+                    Assert.Contains(packets, p => p.SentCommand == "Last Sent Command: GET_RAW_DATA" && p.TotalPackets == 3 && p.ReceivedPackets == 3);
+                board.CloseSerialPort();
+            }
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System.Diagnostics;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using RS232CommuicationProviders;
+using Xunit;
+
+namespace Talvovik.Tests.Rs232
+{
+    /// <summary>R1: listing ports, connecting by name or "Auto", disconnecting.</summary>
+    public class PortsTests
+    {
+        [Fact]
+        public void ListsTheMachinesPortsOnce()
+        {
+            var ports = ComPortUtils.PopulateComPorts();
+            Assert.Equal(SerialPort.GetPortNames().Distinct().OrderBy(p => p), ports.OrderBy(p => p));
+        }
+
+        [Fact]
+        public void ConnectsByNameDisconnectsAndRefusesASilentPort()
+        {
+            using (var device = new SerialDevice("GPStage"))
+            using (var silent = new SerialDevice("BeamPeek"))
+            {
+                var stage = new GPStageController(SerialDevice.OpenLogger());
+                stage.OpenSerialPort(device.Port);
+                Assert.True(stage.Connected);
+                Assert.Equal(device.Port, stage.PortName);
+                stage.CloseSerialPort();
+                Assert.False(stage.Connected);
+                Assert.Equal("Auto", stage.PortName);
+                // a port whose device does not answer the binary probe
+                Assert.Throws<RS232CommunicationProviderException>(() => stage.OpenSerialPort(silent.Port));
+                Assert.False(stage.Connected);
+            }
+        }
+
+        /// <summary>
+        /// "Auto" probes every port the machine lists, so it runs in a private mount namespace
+        /// where the stand-in's pty is bound over each listed port: the real ones stay untouched.
+        /// The example program connects and moves the stage there.
+        /// </summary>
+        [Fact]
+        public void AutoFindsTheControllerAmongTheListedPorts()
+        {
+            using (var device = new SerialDevice("ATCA"))
+            {
+                string example = Path.Combine(Path.GetDirectoryName(typeof(PortsTests).Assembly.Location), "Example.exe");
+                string script = "pty=$(readlink -f \"$1\"); shift; for p in /dev/ttyS* /dev/ttyUSB* /dev/ttyACM*; do " +
+                                "[ -e \"$p\" ] && { mount --bind \"$pty\" \"$p\" || exit 9; }; done; exec mono \"$@\"";
+                var start = new ProcessStartInfo("unshare", string.Format("-m sh -c '{0}' sh {1} {2} \"0,0,0 1,0,0 0,1,0\" Auto 4",
+                                                                         script, device.Port, example))
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    WorkingDirectory = Path.GetTempPath()
+                };
+                using (var process = Process.Start(start))
+                {
+                    string output = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                    Assert.Equal(0, process.ExitCode);
+                    Assert.Contains("position: 4", output);
+                    Assert.Contains("port: /dev/tty", output);
+                }
+            }
+        }
+    }
+}
