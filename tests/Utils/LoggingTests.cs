@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Talvovik.Common.Utils;
+using Xunit;
+
+namespace Talvovik.Tests.Utils
+{
+    /// <summary>U1-U3: loggers, the async logging pipeline and the queues under it.</summary>
+    public class LoggingTests
+    {
+        static string TempFile()
+        {
+            return Path.Combine(Path.GetTempPath(), "log-" + Guid.NewGuid().ToString("N") + ".log");
+        }
+
+        [Fact]
+        public void FileLoggerWritesSeverityAndMessageAboveItsLimit()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "logs-" + Guid.NewGuid().ToString("N"), "sub");
+            ILogger logger = LoggerFactory.GetLogger(dir, "a.log", Logger.Severity.Info);
+            Assert.IsType<Logger>(logger);
+            logger.Log(Logger.Severity.Debug, "hidden");
+            logger.Log(Logger.Severity.Warning, "shown", "x", "y");
+            logger.Log(new InvalidOperationException("boom"));
+            logger.Close();
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "a.log"));
+            Assert.Contains(lines, l => l.EndsWith("<Info>\tOpening Log File"));
+            Assert.Contains(lines, l => l.EndsWith("<Warning>\tshown\tx\ty"));
+            Assert.Contains(lines, l => l.Contains("<Error>\tException occured:\tSystem.InvalidOperationException"));
+            Assert.DoesNotContain(lines, l => l.Contains("hidden"));
+            Assert.Throws<LoggerException>(() => { var twice = new Logger(); twice.Open(TempFile()); twice.Open(TempFile()); });
+
+            // a path that cannot be made gives a logger that drops everything
+            Assert.IsType<DummyLogger>(LoggerFactory.GetLogger("/proc/no-such-dir", "a.log"));
+            var console = new StringWriter();
+            var previous = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                new ConsoleLogger().Log(Logger.Severity.Info, "to console");
+            }
+            finally
+            {
+                Console.SetOut(previous);
+            }
+            Assert.Contains("to console", console.ToString());
+        }
+
+        [Fact]
+        public void AsyncLoggerWritesEveryLineInOrder()
+        {
+            string file = TempFile();
+            var logger = new LoggerAsyncDecorator(new Logger());
+            logger.Open(file);
+            for (int i = 0; i < 20; i++)
+                logger.Log(Logger.Severity.Info, "line " + i);
+            Thread.Sleep(200);
+            logger.Log(Logger.Severity.Info, "last");
+            logger.Dispose();
+            var lines = File.ReadAllLines(file).Where(l => l.Contains("\tline ")).ToList();
+            Assert.Equal(Enumerable.Range(0, 20).Select(i => "line " + i), lines.Select(l => l.Substring(l.LastIndexOf('\t') + 1)));
+            Assert.Contains(File.ReadAllLines(file), l => l.EndsWith("\tlast"));
+        }
+
+        [Fact]
+        public void BlockingQueueHandsOverAndEndsWhenStopped()
+        {
+            var queue = new BlockingQueue<int>();
+            int got = 0;
+            var reader = new Thread(() => got = queue.Dequeue());
+            reader.Start();
+            Thread.Sleep(50);
+            queue.Enqueue(7);
+            reader.Join(2000);
+            Assert.Equal(7, got);
+            Assert.Throws<InvalidOperationException>(() => queue.Dequeue(50));
+            queue.StopAdding();
+            Assert.Throws<BlockingQueue<int>.ExceptionBlockingQueueEnd>(() => queue.Dequeue(50));
+        }
+
+        [Fact]
+        public void PriorityQueuePopsInComparerOrder()
+        {
+            var queue = new PriorityQueue<int>(Comparer<int>.Default);
+            foreach (int i in new[] { 5, 1, 9, 3, 7, 2, 8 })
+                queue.Push(i);
+            Assert.Equal(7, queue.Count);
+            var popped = new List<int>();
+            while (queue.Count > 0)
+                popped.Add(queue.Pop());
+            Assert.Equal(new[] { 1, 2, 3, 5, 7, 8, 9 }, popped);
+            Assert.Throws<InvalidOperationException>(() => queue.Pop());
+        }
+    }
+}
