@@ -76,11 +76,12 @@ namespace Talvovik.Common.Geometry
         }
 
         /// <summary>
-        /// Grows this box to cover both corners of the other box. Union with an empty box would add
-        /// its float.MaxValue and float.MinValue corners as points.
+        /// Grows this box to cover both corners of the other box. An empty box adds nothing.
         /// </summary>
         public void Union(BoundingBox box)
         {
+            if (box.IsEmpty)
+                return;
             AddPoint(box.Min);
             AddPoint(box.Max);
         }
@@ -289,12 +290,13 @@ namespace Talvovik.Common.Geometry
             float fyMin = (float)(Max.Y * yFrom + Min.Y * (1 - yFrom));
             float fyMax = (float)(Max.Y * yTo + Min.Y * (1 - yTo));
 
-            fxMin = fxMin * (1 + xZoom) - fxMax * xZoom;
-            // This line uses the fxMin value already zoomed on the line above, so min and max are
-            // not zoomed symmetrically. Swapping these two lines changes the result.
+            // Both edges are zoomed from the unzoomed pair, so min and max move alike.
+            float zoomedXMin = fxMin * (1 + xZoom) - fxMax * xZoom;
             fxMax = fxMax * (1 + xZoom) - fxMin * xZoom;
-            fyMin = fyMin * (1 + yZoom) - fyMax * yZoom;
+            fxMin = zoomedXMin;
+            float zoomedYMin = fyMin * (1 + yZoom) - fyMax * yZoom;
             fyMax = fyMax * (1 + yZoom) - fyMin * yZoom;
+            fyMin = zoomedYMin;
             
             double zMin = Min.Z;
             double zMax = Max.Z;
@@ -484,7 +486,7 @@ namespace Talvovik.Common.Geometry
                        e.Z * Math.Abs(normal.Z);
             double s = (boxCenter * normal) + dist;
 
-            return (s - r < 0) || (s + r > 0);
+            return (s - r < 0) && (s + r > 0);
         }
 
 
@@ -505,37 +507,36 @@ namespace Talvovik.Common.Geometry
                 Point3D e0 = p2 - p1;
                 Point3D e1 = p3 - p2;
                 Point3D faceNormal = e0.Cross(e1);
-                double d = e0 * faceNormal;
+                double d = -(faceNormal * p1);
                 if (IntersectPlane(faceNormal, d))
                 {
 
                     Point3D e2 = p1 - p3;
                     Point3D halfSize = (Max - Min) * 0.5;
+                    Point3D center = (Max + Min) * 0.5;
                     Point3D[] es = { e0, e1, e2 };
                     Point3D[] us = { new Point3D(1, 0, 0), new Point3D(0, 1, 0), new Point3D(0, 0, 1)};
                     for (int i = 0; i < 3; i++)
                     {
-                        // The names are swapped: min keeps the largest projection and max keeps
-                        // the smallest.
-                        double min = double.MinValue;
-                        double max = double.MaxValue;
-
                         for (int j = 0; j < 3; j++)
                         {
+                            // The names are swapped: min keeps the largest projection and max
+                            // keeps the smallest.
+                            double min = double.MinValue;
+                            double max = double.MaxValue;
                             Point3D eu = es[i].Cross(us[j]);
-                            double dotProd = eu * p1;
+                            double dotProd = eu * (p1 - center);
                             min = Math.Max(dotProd, min);
                             max = Math.Min(dotProd, max);
-                            dotProd = eu * p2;
+                            dotProd = eu * (p2 - center);
                             min = Math.Max(dotProd, min);
                             max = Math.Min(dotProd, max);
-                            dotProd = eu * p3;
+                            dotProd = eu * (p3 - center);
                             min = Math.Max(dotProd, min);
                             max = Math.Min(dotProd, max);
 
                             double rad = halfSize.X * Math.Abs(eu.X) + halfSize.Y * Math.Abs(eu.Y) + halfSize.Z * Math.Abs(eu.Z);
-                            // The projections are taken from the origin, not from the box center,
-                            // so the test compares against a box centered at the origin.
+                            // The projections are taken from the box center.
                             if (max > rad || min < -rad)
                             {
                                 return false;
@@ -548,11 +549,10 @@ namespace Talvovik.Common.Geometry
             return result;
         }
 
-        bool RaySlabIntersect(double slabmin, double slabmax, double raystart, double rayend)
+        bool RaySlabIntersect(double slabmin, double slabmax, double raystart, double rayend, ref double tmin, ref double tmax)
         {
-            // Clips the segment parameter to the range 0 to 1 against one axis slab. For a start
-            // of 0, an end of 10 and a slab from 2 to 4, the parameter range is 0.2 to 0.4, which
-            // overlaps.
+            // Narrows the segment parameter range tmin to tmax against one axis slab. For a start
+            // of 0, an end of 10 and a slab from 2 to 4, the range 0 to 1 becomes 0.2 to 0.4.
             double g = rayend - raystart;
             if (Math.Abs(g) < 1e-9f)
             {
@@ -570,26 +570,25 @@ namespace Talvovik.Common.Geometry
                 dmin = dmax;
                 dmax = tx;
             }
-            if ((dmax < 0) || (dmin > 1))
-                return false;
-
-            return true;
+            tmin = Math.Max(tmin, dmin);
+            tmax = Math.Min(tmax, dmax);
+            return tmin <= tmax;
 
 
         }
 
         public bool IntersectsSegment(Point3D start, Point3D end)
         {
-            // Each axis is tested separately, and the parameter ranges are never intersected
-            // across axes. A segment that passes every slab at different parameters still counts
-            // as a hit.
-            if (!RaySlabIntersect(Min.X, Max.X, start.X, end.X))
+            // The parameter range inside the box is narrowed axis by axis; the segment hits the box
+            // only where all three slabs overlap.
+            double tmin = 0, tmax = 1;
+            if (!RaySlabIntersect(Min.X, Max.X, start.X, end.X, ref tmin, ref tmax))
                 return false;
 
-            if (!RaySlabIntersect(Min.Y, Max.Y, start.Y, end.Y))
+            if (!RaySlabIntersect(Min.Y, Max.Y, start.Y, end.Y, ref tmin, ref tmax))
                 return false;
 
-            if (!RaySlabIntersect(Min.Z, Max.Z, start.Z, end.Z))
+            if (!RaySlabIntersect(Min.Z, Max.Z, start.Z, end.Z, ref tmin, ref tmax))
                 return false;
             return true;
         }

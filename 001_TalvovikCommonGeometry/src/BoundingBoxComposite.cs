@@ -113,7 +113,7 @@ namespace Talvovik.Common.Geometry
         {
             for (int i = 0; i < m_pointBoxes.Count; i++)
             {
-                m_pointBoxes[i].ClipZ(double.MinValue, double.MaxValue);
+                m_pointBoxes[i].MakeZInfinity();
             }
         }
 

@@ -80,6 +80,8 @@ namespace Talvovik.Common.Geometry
         {
             for (int i = 0; i < m_pointBoxes.Count; i++)
             {
+                // The children start with an inverted Z range, which ClipZ alone cannot widen.
+                m_pointBoxes[i].MakeZInfinity();
                 m_pointBoxes[i].ClipZ(minZ, maxZ);
             }
             m_max.Z = maxZ;
@@ -287,11 +289,11 @@ namespace Talvovik.Common.Geometry
 
         public PointF[] GetSplinePinPath()
         {
-            PointF[] points = new PointF[m_path.PathPoints.Length];
-            for (int x = 0; x < m_path.PathPoints.Length; x++)
+            PointF[] points = new PointF[m_pinPointPath.PathPoints.Length];
+            for (int x = 0; x < m_pinPointPath.PathPoints.Length; x++)
             {
-                points[x] = new PointF(m_path.PathPoints[x].X / m_pathFactor,
-                                              m_path.PathPoints[x].Y / m_pathFactor);
+                points[x] = new PointF(m_pinPointPath.PathPoints[x].X / m_pathFactor,
+                                              m_pinPointPath.PathPoints[x].Y / m_pathFactor);
             }
             return points;
         }

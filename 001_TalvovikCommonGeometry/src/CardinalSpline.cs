@@ -106,12 +106,13 @@ namespace Talvovik.Common.Geometry
             {
                 List<int> affectedIndices = new List<int>();
 
-                // Moving point idx affects segments idx-2..idx+1 at most; here segments start-1,
-                // start and start+1 are rebuilt, e.g. idx 3 rebuilds 1, 2 and 3.
+                // Moving point idx affects segments idx-2..idx+1; here segments start-1 to start+2
+                // are rebuilt, e.g. idx 3 rebuilds 1, 2, 3 and 4.
                 int start = Math.Max(idx - 1, 0); //We're using effectively 2 control points per interpolant, meaning that as soon as we move an extra control point, we effectively move 2 different interpolants.
                 affectedIndices.Add(start);
                 if (start > 0) affectedIndices.Add(start - 1);
                 if (start < m_interpolants.Length - 1) affectedIndices.Add(start + 1);
+                if (start < m_interpolants.Length - 2) affectedIndices.Add(start + 2);
                 foreach (var i in affectedIndices)
                 {
                     CalcInterpolant(i);
@@ -448,12 +449,12 @@ namespace Talvovik.Common.Geometry
             const float timeStep = 0.01f;
             float len = 0;
             float t = uStart;
-            // t starts at uStart and is then added to uStart again; the loop stops at the end of
+            // t walks from uStart until the arc from uStart reaches mm; the loop stops at the end of
             // the spline, returning MaxParameter there.
             while (t <= m_points.Length - 1 && len < mm && uStart >= 0)
             {
                 t += timeStep;
-                float u = uStart + t;
+                float u = t;
                 if (u > m_points.Length - 1)
                 {
                     len = CalcLength(uStart, m_points.Length - 1, 500);

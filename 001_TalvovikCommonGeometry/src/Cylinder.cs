@@ -48,9 +48,9 @@ namespace Talvovik.Common.Geometry
                 return false;
             }
 
-            // Squared offset minus the squared axial part gives the squared distance from the axis
-            // when the axis vector has length Height.
-            if (Math.Sqrt(wx * wx + wy * wy + wz * wz - proj * proj / Height) > Radius)
+            // Squared offset minus the squared axial part gives the squared distance from the axis;
+            // the axis vector has length Height.
+            if (Math.Sqrt(wx * wx + wy * wy + wz * wz - proj * proj / (Height * Height)) > Radius)
             {
                 return false;
             }

@@ -308,8 +308,7 @@ namespace Talvovik.Common.Geometry
 
         /// <summary>
         /// Scaling by the largest entry keeps the cubic coefficients near unit size and avoids
-        /// overflow. The eigenvalues are scaled back afterwards, but only when the largest entry
-        /// exceeds 1, so smaller matrices return eigenvalues of the scaled matrix.
+        /// overflow. The eigenvalues are scaled back afterwards.
         /// </summary>
         public static Point3D[] CalcValuesAndVectors(Matrix3x3 m, ref double[] eigenVals)
         {
@@ -324,20 +323,15 @@ namespace Talvovik.Common.Geometry
             Point3D[] maxRow = new Point3D[3];
             for (int i = 0; i < 3; i++)
             {
-                // This subtracts the eigenvalues of the normalised matrix from the unscaled m. The
-                // two agree only when the scale factor is 1.
-                Matrix3x3 rowReducedMat = m.Clone();
+                Matrix3x3 rowReducedMat = normalizedObject.Clone();
                 rowReducedMat[0, 0] -= eigenVals[i];
                 rowReducedMat[1, 1] -= eigenVals[i];
                 rowReducedMat[2, 2] -= eigenVals[i];
                 if (!PositiveRank(rowReducedMat, ref maxEntry, ref maxRow, i))
                 {
-                    if (maxAbsElement > 1.0)
+                    for (int j = 0; j < 3; j++)
                     {
-                        for (int j = 0; j < 3; j++)
-                        {
-                            eigenVals[j] *= maxAbsElement;
-                        }
+                        eigenVals[j] *= maxAbsElement;
                     }
                     return res;
                 }
@@ -360,12 +354,9 @@ namespace Talvovik.Common.Geometry
 
             res = ComputeVectors(normalizedObject, eigenVals, maxRow[maxIdx], (int)Math.Round(s_rowIdx[maxIdx].X), 
                 (int)Math.Round(s_rowIdx[maxIdx].Y), (int)Math.Round(s_rowIdx[maxIdx].Z));
-            if (maxAbsElement > 1.0)
+            for (int j = 0; j < 3; j++)
             {
-                for (int j = 0; j < 3; j++)
-                {
-                    eigenVals[j] *= maxAbsElement;
-                }
+                eigenVals[j] *= maxAbsElement;
             }
             return res;
         }

@@ -29,9 +29,8 @@ namespace Talvovik.Common.Geometry
             // The normal density's coefficient 1/(theta*sqrt(2*pi)), where theta is the standard
             // deviation.
             m_factor = 1.0 / (m_tetha * SQ_2PI);
-            // The density at 0, not at mu. The normalised result therefore equals 1 at x = 0, not
-            // at the mean, unless mu is 0.
-            m_norm = CalcGaussian(0);
+            // The density at the mean, so the normalised result equals 1 there.
+            m_norm = CalcGaussian(m_mu);
         }
 
         public double CalcGaussian(double x)

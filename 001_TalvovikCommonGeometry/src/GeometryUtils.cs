@@ -478,9 +478,9 @@ namespace Talvovik.Common.Geometry
         public static double CalcAverage(Point3D[] points, int index, int halfPointsNum)
         {
             int start = Math.Max(index - halfPointsNum, 0);
-            // end is exclusive, so the window holds halfPointsNum points before index but only
-            // halfPointsNum-1 after it. For example, index 5 with half 2 covers indices 3 to 6.
-            int end = Math.Min(points.Length, index + halfPointsNum);
+            // end is exclusive, so the window holds halfPointsNum points before and after index.
+            // For example, index 5 with half 2 covers indices 3 to 7.
+            int end = Math.Min(points.Length, index + halfPointsNum + 1);
 
             int count = end - start;
             double averageOfDist = 0;

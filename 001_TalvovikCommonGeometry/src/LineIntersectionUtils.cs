@@ -158,7 +158,8 @@ namespace Talvovik.Common.Geometry
         /// </summary>
         public static IntersectionResult IntersectWithY(Line line1, double y)
         {
-            double x = line1.Equation.GetX(y);
+            // A vertical line1 has no slope form; its x is that of its points.
+            double x = line1.isParallelToY ? line1.P1.X : line1.Equation.GetX(y);
             Point3D intersectionPoint = new Point3D(x, y, 0);
             return new IntersectionResult(line1.IsPointOnLine(intersectionPoint), intersectionPoint);
         }

@@ -25,16 +25,16 @@ namespace Talvovik.Common.Geometry
         }
 
         /// <summary>
-        /// Largest signed value, not largest magnitude.
+        /// Largest magnitude among the entries.
         /// </summary>
         public double GetMaxEntry()
         {
             double max = double.MinValue;
             for (int i = 0; i < 9; i++)
             {
-                if (max < m_array[i])
+                if (max < Math.Abs(m_array[i]))
                 {
-                    max = m_array[i];
+                    max = Math.Abs(m_array[i]);
                 }
             }
             return max;

@@ -246,9 +246,9 @@ namespace Talvovik.Common.Geometry
                 && !pixelsChecked[pixelIndex] && CheckPixel(ref px, ref y));
 
             // The loop stops one cell past the edge, so this steps back to the last filled cell.
-            // The right pass then starts there and refills the centre cell, which is harmless.
+            // The right pass starts again from the seed and refills it, which is harmless.
             left++;
-            px = left;
+            px = x;
             int right = px;
             pixelIndex = width * y + px;
             // Right of center

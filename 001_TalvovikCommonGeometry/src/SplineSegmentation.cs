@@ -158,28 +158,10 @@ namespace Talvovik.Common.Geometry
                 float deltaYSqr = dY * dY;
                 //calculate the rad
                 double grad = Math.Abs(dY / dX);
-                // A collected shallow run is costed only here, when a steep segment follows it.
+                // A collected shallow run is costed when a steep segment follows it, or at the end.
                 if (grad > 1 & useSpline)
                 {
-                    GraphicsPath splinePath = new GraphicsPath();
-                    splinePath.AddCurve(linePoints.ToArray());
-                    // The pen width turns the curve into a band splineWidth wide.
-                    splinePath.Widen(new Pen(Color.Black, splineWidth));
-                    List<List<RectangleF>> sequence = new List<List<RectangleF>>();
-                    using (Region r = new Region())
-                    {
-                        r.MakeEmpty();
-                        r.Union(splinePath);
-                        CalculateLineScanSequence(r, lineWidth, sequence, null, minDistanceFactor);
-                    }
-                    //for each grid count intersects
-                    foreach (List<RectangleF> rect in sequence)
-                    {
-                        foreach (RectangleF r in rect)
-                        {
-                            distance += r.Height;
-                        }
-                    }
+                    distance += GetSplineRunDistance(linePoints, lineWidth, splineWidth, minDistanceFactor);
                     linePoints.Clear();
                 }
                 if (grad > 1)
@@ -202,6 +184,36 @@ namespace Talvovik.Common.Geometry
                         linePoints.Add(p1);
                     linePoints.Add(p2);
                     useSpline = true;
+                }
+            }
+            if (useSpline)
+                distance += GetSplineRunDistance(linePoints, lineWidth, splineWidth, minDistanceFactor);
+            return distance;
+        }
+
+        /// <summary>
+        /// The column-scan length of a run of shallow segments widened into a band.
+        /// </summary>
+        private static float GetSplineRunDistance(List<PointF> linePoints, float lineWidth, float splineWidth, float minDistanceFactor)
+        {
+            float distance = 0;
+            GraphicsPath splinePath = new GraphicsPath();
+            splinePath.AddCurve(linePoints.ToArray());
+            // The pen width turns the curve into a band splineWidth wide.
+            splinePath.Widen(new Pen(Color.Black, splineWidth));
+            List<List<RectangleF>> sequence = new List<List<RectangleF>>();
+            using (Region r = new Region())
+            {
+                r.MakeEmpty();
+                r.Union(splinePath);
+                CalculateLineScanSequence(r, lineWidth, sequence, null, minDistanceFactor);
+            }
+            //for each grid count intersects
+            foreach (List<RectangleF> rect in sequence)
+            {
+                foreach (RectangleF r in rect)
+                {
+                    distance += r.Height;
                 }
             }
             return distance;

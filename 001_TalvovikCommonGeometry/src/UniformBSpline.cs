@@ -40,7 +40,7 @@ namespace Talvovik.Common.Geometry
         private int GetIndex(double t)
         {
             int i = (int)Math.Floor(t);
-            i = Math.Min(Math.Max(0, i), ControlPoints.Length - 1);
+            i = Math.Min(Math.Max(0, i), ControlPoints.Length);
             return i;
         }
 

@@ -47,6 +47,53 @@ namespace Talvovik.Tests.Geometry
         }
 
         [Fact]
+        public void IntersectionTestsRejectWhatMissesTheBox()
+        {
+            var unit = new BoundingBox(P(0, 0, 0), P(1, 1, 1));
+            Assert.False(unit.IntersectPlane(P(0, 0, 1), -5));
+            Assert.False(unit.IntersectPlane(P(0, 0, 1), 5));
+
+            var box = new BoundingBox(P(10, 10, 10), P(11, 11, 11));
+            Assert.True(box.IntersectTriangle(P(10.2, 10.2, 10.5), P(10.8, 10.2, 10.5), P(10.2, 10.8, 10.5)));
+            Assert.True(box.IntersectTriangle(P(9, 10.5, 10.5), P(12, 10.5, 10.5), P(10.5, 10.5, 30)));
+            // beyond the corner (11, 11): its bounding box overlaps, the triangle does not
+            Assert.False(box.IntersectTriangle(P(11.8, 10.9, 10.5), P(10.9, 11.8, 10.5), P(11.8, 11.8, 10.5)));
+
+            Assert.True(unit.IntersectsSegment(P(-1, 0.5, 0.5), P(2, 0.5, 0.5)));
+            // crosses the X slab and the Y slab, but at different parts of the segment
+            Assert.False(unit.IntersectsSegment(P(3.5, -1, 0.5), P(-1, 3.5, 0.5)));
+            Assert.False(unit.IntersectsSegment(P(2, 0.5, 0.5), P(3, 0.5, 0.5)));
+        }
+
+        [Fact]
+        public void SliceZoomsBothEdgesAlikeAndUnionIgnoresEmptyBoxes()
+        {
+            var slice = new BoundingBox(P(0, 0, 0), P(10, 10, 1)).Slice(0.2f, 0.8f, 0.2f, 0.8f, 0.5f, 0.5f, 0, 10);
+            Assert.Equal(-1, slice.Min.X, 5);
+            Assert.Equal(11, slice.Max.X, 5);
+            Assert.Equal(-1, slice.Min.Y, 5);
+            Assert.Equal(11, slice.Max.Y, 5);
+
+            var box = new BoundingBox(P(0, 0, 0), P(1, 1, 1));
+            box.Union(BoundingBox.Empty);
+            Assert.Equal(P(0, 0, 0), box.Min);
+            Assert.Equal(P(1, 1, 1), box.Max);
+            var grid = new GridBoundingBox(new List<List<BoundingBox>> { new List<BoundingBox> { new BoundingBox(P(0, 0, 0), P(1, 1, 2)), new BoundingBox() } });
+            Assert.Equal(P(0, 0, 0), grid.Min);
+            Assert.Equal(P(1, 1, 2), grid.Max);
+        }
+
+        [Fact]
+        public void InfiniteCompositeHasInfiniteChildren()
+        {
+            var composite = new BoundingBoxComposite(new[] { new RectangleF(0, 0, 10, 10) });
+            composite.AddPoint(P(5, 5, 2));
+            composite.MakeInfinite();
+            Assert.True(composite.PointBoxes[0].Contains(P(5, 5, 1e6)));
+            Assert.True(composite.PointBoxes[0].Contains(P(5, 5, -1e6)));
+        }
+
+        [Fact]
         public void BoxMirrorTransformMapsEachCorner()
         {
             var mirror = new MirrorTransformation { Shift = P(1, 2, 3), Transform = P(0.5, 0, 0) };
@@ -125,6 +172,10 @@ namespace Talvovik.Tests.Geometry
             Assert.False(cylinder.Contains(P(0, 0, -0.5)));
             Assert.False(cylinder.Contains(P(0, 0, 1.5)));
             Assert.False(cylinder.Contains(P(2, 0, 0.5)));
+            // 2 off the axis of a radius-1 cylinder of height 2, near its top
+            var tall = new Cylinder(P(0, 0, 0), P(0, 0, 1), 2, 1);
+            Assert.False(tall.Contains(P(2, 0, 0.2)));
+            Assert.True(tall.Contains(P(0.9, 0, 0.2)));
         }
     }
 }

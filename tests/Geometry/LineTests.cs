@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using Talvovik.Common.Geometry;
 using Xunit;
 
@@ -31,6 +32,10 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(P(1, 3), segment.GetPointForY(3).Value);
             Assert.False(LineIntersectionUtils.Intersect(segment, new Segment(P(3, 0), P(4, 1))).Intersected);
             Assert.True(LineIntersectionUtils.IntersectWithX(rising, 4).Intersected);
+            var across = LineIntersectionUtils.Intersect(new Line(P(0, 2), P(5, 2)), new Line(P(3, 0), P(3, 5)));
+            Assert.True(across.Intersected);
+            Assert.Equal(P(3, 2), across.IntersectionPoint);
+            Assert.Equal(P(3, 2), LineIntersectionUtils.Intersect(new Segment(P(3, 0), P(3, 5)), new Segment(P(0, 2), P(5, 2))).IntersectionPoint);
 
             var perpendicular = LineIntersectionUtils.GetPerpendicularToLineInX(rising, 1);
             Assert.Equal(-0.5, perpendicular.Equation.B, 9);
@@ -72,6 +77,10 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(7, map[2, 2]);
             Assert.Equal(7, map[4, 1]);
             Assert.Equal(0.5f, map[4, 0]);
+
+            var row = new float[6, 1];
+            new QueueLinearFloodFiller(row) { FillValue = 1 }.FloodFill(new Point(3, 0));
+            Assert.Equal(new float[] { 1, 1, 1, 1, 1, 1 }, row.Cast<float>());
         }
 
         [Fact]

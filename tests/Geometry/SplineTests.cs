@@ -36,6 +36,24 @@ namespace Talvovik.Tests.Geometry
         }
 
         [Fact]
+        public void CardinalSplineLengthToTimeAndPinPointUpdatesMatchAFreshSpline()
+        {
+            var spline = new CardinalSpline(Straight);
+            Assert.Equal(1.5, spline.ConvertLengthMmToTime(5, 1), 1);
+
+            var points = new[] { new PointF(0, 0), new PointF(10, 0), new PointF(20, 5), new PointF(30, 0), new PointF(40, 0) };
+            var moved = new CardinalSpline(points);
+            moved.UpdatePinPoint(1, new PointF(10, 8));
+            points[1] = new PointF(10, 8);
+            var fresh = new CardinalSpline(points);
+            foreach (float u in new[] { 0.5f, 1.5f, 2.5f, 3.5f })
+            {
+                Assert.Equal(fresh.CalcPoint(u).X, moved.CalcPoint(u).X, 4);
+                Assert.Equal(fresh.CalcPoint(u).Y, moved.CalcPoint(u).Y, 4);
+            }
+        }
+
+        [Fact]
         public void CurvesInterpolateTheirControlPoints()
         {
             var line = Enumerable.Range(0, 5).Select(i => new Point3D(i, 0, 0)).ToArray();
@@ -49,6 +67,9 @@ namespace Talvovik.Tests.Geometry
             // on equally spaced collinear control points the curve runs at unit speed, one behind t
             Assert.Equal(1.5, bSpline.GetPoint(2.5).X, 9);
             Assert.Equal(2.25, bSpline.GetPoint(3.25).X, 9);
+            // the last span joins the one before it
+            Assert.Equal(bSpline.GetPoint(5 - 1e-9).X, bSpline.GetPoint(5).X, 6);
+            Assert.True(bSpline.GetPoint(5.5).X > bSpline.GetPoint(5).X);
 
             Assert.Equal(new Point3D(6, 3, 1), new PolynomialXYZ(new Point3D(1, 0, 0), new Point3D(1, 1, 0), new Point3D(0, 1, 1)).GetPoint(2));
 
@@ -93,6 +114,12 @@ namespace Talvovik.Tests.Geometry
             Assert.All(box.GetSplinePath(), p => Assert.InRange(p.Y, 7.9, 12.1));
 
             // a segment holds only the part of the region between its spline times
+            var tall = new BoundingBoxSpline(Straight, 4, 9, 2);
+            Assert.Equal(9, tall.GetMaxZ(0));
+            Assert.Equal(2, tall.GetMinZ(3));
+            // the pin path is the 1 mm wide one
+            Assert.All(tall.GetSplinePinPath(), p => Assert.InRange(p.Y, -0.6, 0.6));
+
             var segment = new BoundingBoxSplineSegment(Straight, 4) { MinSegmentTime = 1, MaxSegmentTime = 2 };
             Assert.True(segment.ContainsXY(new PointF(15, 1)));
             Assert.False(segment.ContainsXY(new PointF(15, 3)));
@@ -150,6 +177,8 @@ namespace Talvovik.Tests.Geometry
             }
             // a vertical path 10 long, 2 wide, scanned by lines 1 wide: two passes
             Assert.Equal(20, SplineSegmentation.GetDistanceByLines(new[] { new PointF(0, 0), new PointF(0, 10) }, 1, 2, 5), 3);
+            // a shallow path 200 long in a band 40 wide, scanned by lines 10 wide: 20 columns 40 high
+            Assert.InRange(SplineSegmentation.GetDistanceByLines(new[] { new PointF(0, 0), new PointF(100, 0), new PointF(200, 0) }, 10, 40, 5), 780, 820);
         }
     }
 }

@@ -25,6 +25,8 @@ namespace Talvovik.Tests.Interfaces
             Assert.Equal(45, probe.MirrorAngle);
             Assert.Same(probe, ProbeMirrorKind.MirrorIndexToMirror(0));
             Assert.Null(ProbeMirrorKind.MirrorIndexToMirror(500));
+            var eleven = new ProbeMirrorKind("ProbeEleven", 30, "lens", 11);
+            Assert.Same(eleven, MirrorKind.MirrorTypeToMirror(eleven.MirrorType));
 
             Assert.Equal(RequestSTLDataType.FillHoles, new RequestSTLDataType("FillHoles"));
             Assert.NotEqual(RequestSTLDataType.None, RequestSTLDataType.Adaptive);

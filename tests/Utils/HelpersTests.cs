@@ -154,7 +154,7 @@ namespace Talvovik.Tests.Utils
             runner.OnOutputDataReceived += (name, id, message) => { lock (lines) lines.Add(message); };
             runner.OnOutputFileCreated += (name, id, file, last) => { created.Add(file); if (last) exited.Set(); };
             runner.OnOutputFileNotCreated += (name, id, file, last) => { notCreated.Add(file); if (last) exited.Set(); };
-            var script = new ProcessRunnerArguments("/bin/sh", null, m_dir, "-c \"echo hello; sleep 0.3; echo done > out.txt\"", 7,
+            var script = new ProcessRunnerArguments("/bin/sh", null, m_dir, "-c \"echo hello; sleep 1; echo done > out.txt\"", 7,
                                                      new[] { output, Path.Combine(m_dir, "missing.txt") });
             runner.RunProcess(script);
             Assert.True(exited.WaitOne(10000));

@@ -290,8 +290,8 @@ namespace Talvovik.Common.Interfaces
                     retVal = PXC;
                     break;
                 default:
-                    // Any value outside 0 to 10 falls through to the probe mirror list, which
-                    // yields null when nothing sits at that index.
+                    // Any value outside 0 to 10 falls through to the probe mirrors, which yield null
+                    // when no probe has that index.
                     retVal = ProbeMirrorKind.MirrorIndexToMirror(mirrorType);
                     break;
             }

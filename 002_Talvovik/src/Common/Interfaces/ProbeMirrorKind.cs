@@ -32,8 +32,8 @@ namespace Talvovik.Common.Interfaces
         public ProbeMirrorKind(string mirrorName, float mirrorAngle, string mirrorLens, int mirrorIndex) :
                     base(mirrorName)
         {
-            // MirrorType is overwritten with the index, so a probe mirror's type is its list
-            // position and not the base class's name-derived code.
+            // MirrorType is overwritten with the index, so a probe mirror's type is its probe index
+            // and not the base class's name-derived code.
             m_mirrorAngle = mirrorAngle;
             m_mirrorLens = mirrorLens;
             m_mirrorIndex =  mirrorIndex;
@@ -90,9 +90,8 @@ namespace Talvovik.Common.Interfaces
             ProbeMirrorKind retVal = null;
             try
             {
-                // An index out of range throws. The exception is swallowed and null is returned,
-                // so callers must check for null.
-                retVal = m_mirrors[mirrorType];
+                // Looked up by the probe's index, which is its MirrorType; null when none has it.
+                retVal = m_mirrors.Find(mirror => mirror.m_mirrorIndex == mirrorType);
             }
             catch
             {
