@@ -18,7 +18,7 @@ namespace Talvovik.Common.Utils
             m_actions = actions;
             m_actionsToRun = new List<IAction>(actions);
             m_finishedCount = 0;
-            m_firstRun = false;
+            m_firstRun = true;
             foreach (var action in actions)
             {
                 action.ActionFinished += new ActionEventHandler(OnActionFinished);

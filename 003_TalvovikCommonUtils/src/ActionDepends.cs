@@ -26,14 +26,11 @@ namespace Talvovik.Common.Utils
             lock (SyncObject)
             {
                 m_actionsFinished++;
-                // A failure records the error but keeps waiting until all actions finish.
+                // A failure records the error but keeps waiting until all actions finish; this action
+                // then finishes as an Error.
                 allActionsFinished = m_actionsFinished == m_actionsNum;
                 if (action.FailureException != null)
                 {
-                    
-                    // With a failure, this action finishes only on the last finished action after
-                    // it, as an Error.
-                    allActionsFinished = false; //make sure we dont call All actions finished
                     FailureException = new Exception("Dependent action failed.", action.FailureException);
                 }
             }

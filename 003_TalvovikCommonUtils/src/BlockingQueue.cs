@@ -113,6 +113,9 @@ namespace Talvovik.Common.Utils
         {
             lock (SyncRoot)
             {
+                // Once adding has stopped, an item is refused with the end-of-queue exception.
+                if (!m_canAdd)
+                    throw new ExceptionBlockingQueueEnd();
                 m_queue.Enqueue(obj);
                 // Pulse wakes one waiting reader per item.
                 Monitor.Pulse(SyncRoot);

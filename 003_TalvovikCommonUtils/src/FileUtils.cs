@@ -10,12 +10,11 @@ namespace Talvovik.Common.Utils
         private static extern bool CreateSymbolicLink(string lpSymlinkFileName, string lpTargetFileName, int dwFlags);
 
         /// <summary>
-        /// The startingDir argument is not used. The search always starts from the application's
-        /// starting directory, or from the current directory when that is null.
+        /// The search starts from startingDir, or from the current directory when that is null.
         /// </summary>
         public static DirectoryInfo FindDirectoryUp(IFileSystemServices fileSystemServices, DirectoryInfo startingDir, string dir)
         {
-            DirectoryInfo tmpDirInfo = GetParentDirectory(fileSystemServices.GetApplicationStartingDirectory(), fileSystemServices);
+            DirectoryInfo tmpDirInfo = GetParentDirectory(startingDir, fileSystemServices);
 
             while (tmpDirInfo != null && fileSystemServices.Exists(tmpDirInfo))
             {

@@ -288,8 +288,7 @@ namespace RS232CommuicationProviders
     }
 
     /// <summary>
-    /// Always queries axis 1, and the argument is ignored. A nonzero status word is read as
-    /// stopped.
+    /// Queries the given axis. A nonzero status word is read as stopped.
     /// </summary>
     public bool IsStopped(byte axis)
     {
@@ -297,7 +296,7 @@ namespace RS232CommuicationProviders
       m_rs232CommunicationProvider.SendCommandAndTakeData("O", // first byte
       2, // number of bytes received
       new byte[] { 
-        1, // axis
+        axis, // axis
         AtcaCommands.GET_STATUS_OP   // command
         }
       ), 1);
@@ -358,12 +357,12 @@ namespace RS232CommuicationProviders
 
     public double GetPosition(byte axis)
     {
-      // Always reads axis 1, but converts using the limits of the axis passed in.
+      // Reads the given axis and converts using its limits.
       Uint32DataSerializer dataSerializer = new Uint32DataSerializer(
       m_rs232CommunicationProvider.SendCommandAndTakeData("O", // first byte
       4, // number of bytes received
       new byte[] { 
-        1, // axis
+        axis, // axis
         AtcaCommands.GET_ABS_POS   // command
         }
       ), 1);

@@ -160,7 +160,7 @@ namespace RS232CommuicationProviders
       m_rs232CommunicationProvider.SendCommandAndTakeData("O", // first byte
       2, // number of bytes received
       new byte[] { 
-        1, // axis
+        axis, // axis
         AtcaCommands.GET_STATUS_OP   // command
         }
       ), 1);
@@ -222,13 +222,12 @@ namespace RS232CommuicationProviders
 
     public double GetPosition(byte axis)
     {
-      // The status and position queries always address axis 1, whatever axis is passed in. Only
-      // the limits lookup uses the argument.
+      // Reads the given axis and converts using its limits.
       Uint32DataSerializer dataSerializer = new Uint32DataSerializer(
       m_rs232CommunicationProvider.SendCommandAndTakeData("O", // first byte
       4, // number of bytes received
       new byte[] { 
-        1, // axis
+        axis, // axis
         AtcaCommands.GET_ABS_POS   // command
         }
       ), 1);

@@ -91,6 +91,7 @@ namespace RS232CommuicationProviders
         protected BralaniaAtcaDataSerializer(byte serializerType)
         {
             m_serializerType = serializerType;
+            m_serializerDataType = serializerType;
         }
 
         public virtual void Serialize()
@@ -292,7 +293,6 @@ namespace RS232CommuicationProviders
         public BralaniaRawDataSerializer(byte serializerType)
             : base(serializerType)
         {
-            m_serializerDataType = BralaniaManagementCommunicationProvider.RawDataSerializerType;
             m_result = new List<RawPointDataPacket>();
         }
 

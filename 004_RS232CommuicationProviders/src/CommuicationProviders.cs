@@ -262,7 +262,7 @@ namespace RS232CommuicationProviders
 
 
     /// <summary>
-    /// Unlisted codes give an empty string, and so does GET_SINGLE_SENSOR_RAW_DATA.
+    /// Unlisted codes give an empty string.
     /// </summary>
     public static string ConvertValueToCommandName(int value)
     {
@@ -309,6 +309,7 @@ namespace RS232CommuicationProviders
           retString = "GET_SINGLE_PEAK_RAW_DATA";
           break;
         case GET_SINGLE_SENSOR_RAW_DATA:
+          retString = "GET_SINGLE_SENSOR_RAW_DATA";
           break;
       }
       return retString;

@@ -97,14 +97,12 @@ namespace RS232CommuicationProviders
                 m_portName = portName;
                 if (log != null)
                     log.Log(Logger.Severity.Info, string.Format("*******  Before Check Response of Port: {0}", portName));
-                // A reply that does not start with "*" returns early without throwing. No data
-                // handler is attached and the read timeout stays at 50 ms, yet the caller still
-                // records the port as connected.
+                // A reply that does not start with "*" is not this device: the port is refused.
                 if (!CheckResponse())
                 {
                     if (log != null)
                         log.Log(Logger.Severity.Info, string.Format("*******  After Check Response of Port: {0}", portName));
-                    return;
+                    throw new RS232CommunicationProviderException(string.Format("No Ophir Device answered on port {0}", portName));
                 }
                 m_com.DataReceived += m_serialDataReceivedEventHandler;
                 if (log != null)
@@ -123,8 +121,7 @@ namespace RS232CommuicationProviders
 
         }
         /// <summary>
-        /// The first port that opens without an exception is kept. Because a failed probe does not
-        /// throw, the first port that opens is accepted even if the probe fails.
+        /// The first port that opens and answers the probe is kept.
         /// </summary>
         public void OpenSerialPortOrAuto(string portName)
         {

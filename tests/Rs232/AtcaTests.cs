@@ -23,6 +23,12 @@ namespace Talvovik.Tests.Rs232
                 atca.LoopHomeEnd(AtcaCommands.AxisX);
                 Assert.Equal(atca.GetUpperLimitInMM(AtcaCommands.AxisX), atca.GetPosition(AtcaCommands.AxisX), 6);
                 Assert.Throws<AtcaMotionControllerException>(() => atca.SetPosition(AtcaCommands.AxisX, 200));
+
+                // the Y axis answers for itself
+                atca.SetPosition(AtcaCommands.AxisY, 20);
+                Assert.False(atca.IsStopped(AtcaCommands.AxisY));
+                Assert.Equal(20, atca.GetPosition(AtcaCommands.AxisY), 6);
+                Assert.Equal(atca.GetUpperLimitInMM(AtcaCommands.AxisX), atca.GetPosition(AtcaCommands.AxisX), 6);
                 atca.CloseSerialPort();
             }
         }

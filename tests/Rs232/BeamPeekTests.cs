@@ -28,5 +28,18 @@ namespace Talvovik.Tests.Rs232
                 beamPeek.CloseSerialPort();
             }
         }
+
+        /// <summary>A text device that answers every line, but not as the profiler does, is refused.</summary>
+        [Fact]
+        public void RefusesAPortWhoseDeviceDoesNotAnswerTheProbe()
+        {
+            const string echo = "-c \"import os, sys\nfd = os.open(sys.argv[1], os.O_RDWR | os.O_NOCTTY)\nwhile True: os.write(fd, os.read(fd, 100).replace(b'$', b'?'))\" {0}";
+            using (var other = new SerialDevice("python3", echo))
+            {
+                var beamPeek = new BeamPeekController(SerialDevice.OpenLogger());
+                Assert.Throws<RS232CommunicationProviderException>(() => beamPeek.OpenSerialPort(other.Port));
+                Assert.False(beamPeek.Connected);
+            }
+        }
     }
 }

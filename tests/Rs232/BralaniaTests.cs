@@ -57,12 +57,22 @@ namespace Talvovik.Tests.Rs232
                 Assert.Contains("3,2,2,0.102,1", raw);
                 Assert.Equal(BralaniaManagementCommunicationProvider.RawDataSerializerType, m_types[m_types.Count - 1]);
 
+                board.GetRawData(true, 4, 200);
+                Assert.Contains("3,2,2,0.202,1", Next());
+                Assert.Equal(BralaniaManagementCommunicationProvider.PointDataSerializerType, m_types[m_types.Count - 1]);
+                board.GetSingleSensorRawData(5, 1000, 300);
+                Assert.Contains("3,3,1003,0.303,-1", Next());
+                Assert.Equal(BralaniaManagementCommunicationProvider.LineDataSerializerType, m_types[m_types.Count - 1]);
+
                 board.GetDataReferenceSignal();
                 Assert.Equal("1234", Next());
                 board.StopAcquisition();
                 Assert.Equal("12.5", Next());
                 lock (packets)
+                {
                     Assert.Contains(packets, p => p.SentCommand == "Last Sent Command: GET_RAW_DATA" && p.TotalPackets == 3 && p.ReceivedPackets == 3);
+                    Assert.Contains(packets, p => p.SentCommand == "Last Sent Command: GET_SINGLE_SENSOR_RAW_DATA");
+                }
                 board.CloseSerialPort();
             }
         }

@@ -17,6 +17,12 @@ namespace Talvovik.Tests.Rs232
         readonly Process m_player;
 
         public SerialDevice(string kind)
+            : this("python3", Path.Combine(Repo.Stubs, "device.py") + " " + kind + " {0}")
+        {
+        }
+
+        /// <summary>A device played by the given program; {0} in its arguments is the far end of the pair.</summary>
+        public SerialDevice(string program, string arguments)
         {
             m_dir = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_dir);
@@ -25,7 +31,7 @@ namespace Talvovik.Tests.Rs232
             m_socat = Start("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", Port, far));
             for (int i = 0; i < 100 && !(File.Exists(Port) && File.Exists(far)); i++)
                 Thread.Sleep(20);
-            m_player = Start("python3", string.Format("{0} {1} {2}", Path.Combine(Repo.Stubs, "device.py"), kind, far));
+            m_player = Start(program, string.Format(arguments, far));
             Thread.Sleep(300);
         }
 

@@ -31,6 +31,10 @@ namespace Talvovik.Tests.Rs232
                 bsq.LoopHomeEnd(BSQcommands.mainStage);
                 Assert.Equal(50, bsq.GetPosition(BSQcommands.mainStage), 6);
                 Assert.Throws<AtcaMotionControllerException>(() => bsq.SetPosition(BSQcommands.ndFilter, 31));
+                bsq.SetPosition(BSQcommands.ndFilter, 12);
+                Assert.False(bsq.IsStopped(BSQcommands.ndFilter));
+                Assert.Equal(12, bsq.GetPosition(BSQcommands.ndFilter), 6);
+                Assert.Equal(50, bsq.GetPosition(BSQcommands.mainStage), 6);
                 bsq.CloseSerialPort();
             }
         }

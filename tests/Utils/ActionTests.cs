@@ -184,9 +184,12 @@ namespace Talvovik.Tests.Utils
             var first = new PendingAction();
             var second = new PendingAction();
             var composite = new ActionCompositeAsync(first, second);
+            int starts = 0;
+            composite.OnBeforeActionStart += x => starts++;
             var compositeDone = new ManualResetEvent(false);
             composite.ActionFinished += x => compositeDone.Set();
             Assert.Equal(ActionState.Started, composite.Execute());
+            Assert.Equal(1, starts);
             first.Finish();
             Assert.False(compositeDone.WaitOne(50));
             second.Finish();
@@ -204,6 +207,18 @@ namespace Talvovik.Tests.Utils
             Assert.Equal(ActionState.Started, depends.State);
             b.Finish();
             Assert.Equal(ActionState.Completed, depends.State);
+
+            // the dependency that finishes last fails: the dependent action ends in Error
+            var c = new PendingAction();
+            var d = new PendingAction();
+            c.Execute();
+            d.Execute();
+            var failingDepends = new ActionDepends(c, d);
+            failingDepends.Execute();
+            c.Finish();
+            d.Finish(new Exception("dependency failed"));
+            Assert.Equal(ActionState.Error, failingDepends.State);
+            Assert.Equal("dependency failed", failingDepends.FailureException.InnerException.Message);
 
             // invoker, resource-locked async and BackgroundWorker actions
             var invoker = new SleepInvoker();

@@ -185,6 +185,10 @@ namespace Talvovik.Tests.Utils
             var fileSystem = new FileSystemServices();
             var found = FileUtils.FindDirectoryUp(fileSystem, "003_TalvovikCommonUtils");
             Assert.True(File.Exists(Path.Combine(found.FullName, "TalvovikCommonUtils.csproj")));
+            Directory.CreateDirectory(Path.Combine(m_dir, "a", "target"));
+            Directory.CreateDirectory(Path.Combine(m_dir, "a", "b", "c"));
+            var fromStart = FileUtils.FindDirectoryUp(fileSystem, new DirectoryInfo(Path.Combine(m_dir, "a", "b", "c")), "target");
+            Assert.Equal(Path.Combine(m_dir, "a", "target"), fromStart.FullName);
 
             var first = FileUtils.GetUniqueDirectoryInfoWithTimeStamp(fileSystem, m_dir, "yyyy", "run");
             var second = FileUtils.GetUniqueDirectoryInfoWithTimeStamp(fileSystem, m_dir, "yyyy", "run");

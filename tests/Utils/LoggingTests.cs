@@ -62,7 +62,16 @@ namespace Talvovik.Tests.Utils
             logger.Dispose();
             var lines = File.ReadAllLines(file).Where(l => l.Contains("\tline ")).ToList();
             Assert.Equal(Enumerable.Range(0, 20).Select(i => "line " + i), lines.Select(l => l.Substring(l.LastIndexOf('\t') + 1)));
-            Assert.Contains(File.ReadAllLines(file), l => l.EndsWith("\tlast"));
+            Assert.Single(File.ReadAllLines(file), l => l.EndsWith("\tlast"));
+            Assert.Contains(File.ReadAllLines(file), l => l.EndsWith("\t21 from 21 were written"));
+
+            // opened and disposed with nothing logged
+            string empty = TempFile();
+            var idle = new LoggerAsyncDecorator(new Logger());
+            idle.Open(empty);
+            Thread.Sleep(50);
+            idle.Dispose();
+            Assert.Contains(File.ReadAllLines(empty), l => l.EndsWith("\t0 from 0 were written"));
         }
 
         [Fact]
