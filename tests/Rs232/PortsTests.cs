@@ -39,18 +39,24 @@ namespace Talvovik.Tests.Rs232
         /// <summary>
         /// "Auto" probes every port the machine lists, so it runs in a private mount namespace
         /// where the stand-in's pty is bound over each listed port: the real ones stay untouched.
-        /// The example program connects and moves the stage there.
+        /// The example program connects and moves the stage there, then InitController connects
+        /// another controller the same way (through Mono's C# shell).
         /// </summary>
         [Fact]
         public void AutoFindsTheControllerAmongTheListedPorts()
         {
             using (var device = new SerialDevice("ATCA"))
             {
-                string example = Path.Combine(Path.GetDirectoryName(typeof(PortsTests).Assembly.Location), "Example.exe");
-                string script = "pty=$(readlink -f \"$1\"); shift; for p in /dev/ttyS* /dev/ttyUSB* /dev/ttyACM*; do " +
-                                "[ -e \"$p\" ] && { mount --bind \"$pty\" \"$p\" || exit 9; }; done; exec mono \"$@\"";
-                var start = new ProcessStartInfo("unshare", string.Format("-m sh -c '{0}' sh {1} {2} \"0,0,0 1,0,0 0,1,0\" Auto 4",
-                                                                         script, device.Port, example))
+                string bin = Path.GetDirectoryName(typeof(PortsTests).Assembly.Location);
+                string init = "var c = new RS232CommuicationProviders.ATCAMotionController(new Talvovik.Common.Utils.Logger()); " +
+                              "System.Console.WriteLine(\"init: \" + c.InitController() + \" \" + c.PortName);";
+                File.WriteAllText(Path.Combine(device.Folder, "init.cs"), init);
+                string script = "pty=$(readlink -f \"$1\"); for p in /dev/ttyS* /dev/ttyUSB* /dev/ttyACM*; do " +
+                                "[ -e \"$p\" ] && { mount --bind \"$pty\" \"$p\" || exit 9; }; done; " +
+                                "mono \"$2/Example.exe\" \"0,0,0 1,0,0 0,1,0\" Auto 4 && " +
+                                "csharp -r:\"$2/Talvovik.RS232CommuicationProviders.dll\" -r:\"$2/Talvovik.Common.Utils.dll\" \"$3\"";
+                var start = new ProcessStartInfo("unshare", string.Format("-m sh -c '{0}' sh {1} {2} {3}",
+                                                                         script, device.Port, bin, Path.Combine(device.Folder, "init.cs")))
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
@@ -63,6 +69,7 @@ namespace Talvovik.Tests.Rs232
                     Assert.Equal(0, process.ExitCode);
                     Assert.Contains("position: 4", output);
                     Assert.Contains("port: /dev/tty", output);
+                    Assert.Contains("init: True /dev/tty", output);
                 }
             }
         }

@@ -37,6 +37,12 @@ namespace Talvovik.Tests.Rs232
 
         public string Port { get; private set; }
 
+        /// <summary>The pair's own folder, removed with it.</summary>
+        public string Folder
+        {
+            get { return m_dir; }
+        }
+
         /// <summary>A logger open on a file, as the controllers log exceptions through it.</summary>
         public static Logger OpenLogger()
         {
