@@ -91,20 +91,8 @@ namespace Talvovik.Tests.Utils
     }
 
     /// <summary>U10-U12, U14, U16, U19-U21: settings, arguments, processes, files, timing, OS, text, small helpers.</summary>
-    public class HelpersTests : IDisposable
+    public class HelpersTests : InTempFolder
     {
-        readonly string m_dir = Path.Combine(Path.GetTempPath(), "helpers-" + Guid.NewGuid().ToString("N"));
-
-        public HelpersTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_dir, true);
-        }
-
         [Fact]
         public void SettingsReadBackWhatWasWritten()
         {

@@ -9,12 +9,12 @@ using Xunit;
 
 namespace Talvovik.Tests.Utils
 {
-    /// <summary>U13-U18: the helpers that call the Windows host, here its stand-ins from stubs/.</summary>
-    public class WindowsHostTests : IDisposable
+    /// <summary>A test class whose tests work in a folder of their own, removed afterwards.</summary>
+    public abstract class InTempFolder : IDisposable
     {
-        readonly string m_dir = Path.Combine(Path.GetTempPath(), "winhost-" + Guid.NewGuid().ToString("N"));
+        protected readonly string m_dir = Path.Combine(Path.GetTempPath(), "talvovik-" + Guid.NewGuid().ToString("N"));
 
-        public WindowsHostTests()
+        protected InTempFolder()
         {
             Directory.CreateDirectory(m_dir);
         }
@@ -23,7 +23,11 @@ namespace Talvovik.Tests.Utils
         {
             Directory.Delete(m_dir, true);
         }
+    }
 
+    /// <summary>U13-U18: the helpers that call the Windows host, here its stand-ins from stubs/.</summary>
+    public class WindowsHostTests : InTempFolder
+    {
         [Fact]
         public void XCopyCopiesATreeAndFailsOnAMissingSource()
         {
