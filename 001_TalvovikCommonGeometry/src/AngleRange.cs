@@ -14,12 +14,12 @@ namespace Talvovik.Common.Geometry
         public AngleRangeComposite(double exclusiveLowerBound, double exclusiveUpperBound)
         {
             AngleRangeList = new List<AngleRange>();
-            // A lower bound above the upper one means the range wraps, so it is split in two.
-            // Example: (350, 10) becomes (350, 360) and (0, 10).
+            // A lower bound above the upper one means the range wraps, so it is split in two that
+            // run past 360 and below 0. Example: (350, 10) becomes (350, 370) and (-10, 10).
             if (exclusiveLowerBound > exclusiveUpperBound) //Range crosses 0 
             {
-                AngleRangeList.Add(new AngleRange(exclusiveLowerBound, 360));
-                AngleRangeList.Add(new AngleRange(0, exclusiveUpperBound));
+                AngleRangeList.Add(new AngleRange(exclusiveLowerBound, exclusiveUpperBound + 360));
+                AngleRangeList.Add(new AngleRange(exclusiveLowerBound - 360, exclusiveUpperBound));
             }
             else
             {

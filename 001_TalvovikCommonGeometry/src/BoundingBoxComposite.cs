@@ -68,12 +68,12 @@ namespace Talvovik.Common.Geometry
             float slicedZMax;
             float maxZ = float.MinValue;
 
-            // SliceZ is applied to each non-empty child and to the whole box. The final Z range
-            // covers every sliced result.
+            // SliceZ is applied to each child that got points and to the whole box. The final Z
+            // range covers every sliced result.
             if (!IsEmpty) {
                 foreach (BoundingBox pointBox in m_pointBoxes)
                 {
-                    if (!pointBox.IsEmpty)
+                    if (pointBox.Min.Z <= pointBox.Max.Z)
                     {
                         slicedZMin = (float)pointBox.Min.Z;
                         slicedZMax = (float)pointBox.Max.Z;

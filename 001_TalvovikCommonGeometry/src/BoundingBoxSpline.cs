@@ -237,6 +237,7 @@ namespace Talvovik.Common.Geometry
             {
                 m_pinPoints[i] = new PointF(m_pinPoints[i].X + delta.X, m_pinPoints[i].Y + delta.Y);
             }
+            Translate(new Point3D(delta.X, delta.Y, 0));
             UpdatePathData();
         }
         #endregion Path Methods

@@ -130,8 +130,7 @@ namespace Talvovik.Common.Geometry
         /// </summary>
         public static double[,] MultiplyMatrix(double[,] m1, double[,] m2)
         {
-            // Computes m2 * m1, with m2 on the left. The inner loop runs to m1's column count, so
-            // the result is only correct for square matrices.
+            // Computes m2 * m1, with m2 on the left.
             int bRows = m2.GetLength(0);
             int bCols = m1.GetLength(1);
             double[,] res = new double[bRows, bCols];
@@ -142,7 +141,7 @@ namespace Talvovik.Common.Geometry
                 {
                     res[i, j] = 0;
 
-                    for (int k = 0; k < bCols; k++)
+                    for (int k = 0; k < m1.GetLength(0); k++)
                         res[i, j] += m2[i, k] * m1[k, j];
                 }
             }
@@ -373,10 +372,8 @@ namespace Talvovik.Common.Geometry
             //    For each point, accumulate sums    
             for (int i = 0; i < count; i++)
             {
-                // Each coordinate passes through float, so x*x and the other products are computed
-                // in single precision before being added to the double sums.
-                float x = (float)points[i].X;
-                float y = (float)points[i].Y;
+                double x = points[i].X;
+                double y = points[i].Y;
 
                 sumX += x;
                 sumY += y;

@@ -43,9 +43,10 @@ namespace Talvovik.Common.Geometry
         public Line(Point3D p1, double angle)
         {
             m_p2 = p1;
-            // Takes the point where the line crosses x = 0, so that point and p1 define it. For p1
-            // = (2, 3) and 45 degrees, tan is 1 and the point is (0, 1).
-            m_p1 = new Point3D(0f, p1.Y - (float)Math.Tan(GeometryUtils.DegreesToRadians(angle)) * p1.X, 0);
+            // Takes the point where the line crosses x = 0 (x = 1 when p1 lies on x = 0), so that
+            // point and p1 define it. For p1 = (2, 3) and 45 degrees, tan is 1 and the point is (0, 1).
+            double x = p1.X == 0 ? 1 : 0;
+            m_p1 = new Point3D(x, p1.Y - (float)Math.Tan(GeometryUtils.DegreesToRadians(angle)) * (p1.X - x), 0);
             this.m_equation = new LineEquation(m_p1, m_p2);
             isParallelToY = (m_p2.X == m_p1.X);
             isParallelToX = (m_p2.Y == m_p1.Y);

@@ -116,6 +116,11 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(P(5, 5, 2), composite.Min);
             composite.Translate(P(0, 0, 1));
             Assert.Equal(3, composite.PointBoxes[0].Min.Z);
+            // a cell that got no points takes no part in the slice
+            var sparse = new BoundingBoxComposite(new[] { new RectangleF(0, 0, 10, 10), new RectangleF(10, 0, 10, 10) });
+            sparse.AddPoint(P(5, 5, 2));
+            sparse.SliceZ(4, 100);
+            Assert.Equal(-2, sparse.Min.Z);
 
             var grid = new GridBoundingBox(new List<List<RectangleF>>
             {

@@ -42,6 +42,7 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(P(1, 3), perpendicular.P1);
             Assert.Equal(P(1, 3), new Line(P(1, 3), 45).P2);
             Assert.Equal(2, new Line(P(1, 3), 45).Equation.A, 6);
+            Assert.Equal(1, new Line(P(0, 0), 45).Equation.GetY(1), 6);
 
             Assert.Equal(1, LineIntersectionUtils.IsIntersects(P(0, 0), P(1, 0), P(0, 1), P(5, 2)));
             Assert.Equal(0, LineIntersectionUtils.IsIntersects(P(0, 0), P(1, 0), P(0, 1), P(5, -2)));
@@ -92,6 +93,8 @@ namespace Talvovik.Tests.Geometry
             Assert.True(wrapping.Contains(5));
             Assert.False(wrapping.Contains(180));
             Assert.False(wrapping.Contains(10));
+            var acrossZero = new AngleRangeComposite(340, 25);
+            Assert.True(new[] { 0, 0.05, 359.95 }.All(acrossZero.Contains));
             Assert.True(wrapping.Contains(new AngleRangeComposite(5, 20)));
             Assert.False(wrapping.Contains(new AngleRangeComposite(20, 340)));
             Assert.True(new AngleRange(10, 20).Contains(new AngleRange(0, 30)));

@@ -108,6 +108,8 @@ namespace Talvovik.Tests.Geometry
             box.Shift(new PointF(0, 10));
             Assert.True(box.ContainsXY(new PointF(20, 10)));
             Assert.False(box.ContainsXY(new PointF(20, 0)));
+            box.AddPoint(new Point3D(20, 10, 8));
+            Assert.Equal(8, box.GetMaxZ(1));
             var closest = box.GetClosestPointOnSplinePath(new PointF(20, 13));
             Assert.InRange(closest.Y, 9.4, 10.6);
             Assert.InRange(closest.X, 10, 30);
