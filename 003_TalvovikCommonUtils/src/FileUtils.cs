@@ -18,8 +18,7 @@ namespace Talvovik.Common.Utils
 
             while (tmpDirInfo != null && fileSystemServices.Exists(tmpDirInfo))
             {
-                // Joins with a forward slash. DirectoryInfo accepts this on Windows.
-                DirectoryInfo dirToFind = new DirectoryInfo(tmpDirInfo.FullName + "/" + dir);
+                DirectoryInfo dirToFind = new DirectoryInfo(Path.Combine(tmpDirInfo.FullName, dir));
 
                 if (fileSystemServices.Exists(dirToFind))
                     return dirToFind;

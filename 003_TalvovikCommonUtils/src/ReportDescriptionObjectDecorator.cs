@@ -15,20 +15,19 @@ namespace Talvovik.Common.Utils
         private string m_value;
 
         /// <summary>
-        /// These events are declared but never raised or forwarded here, so subscribers on the
-        /// decorator get no events; subscribe on the wrapped object instead.
+        /// The events belong to the wrapped object: subscribing here subscribes there.
         /// </summary>
-        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskStarted;
-        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskFinished;
-        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskCanceled;
-        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskTerminated;
-        public event ProgressibleTaskEventHandler<FailedTaskEventArgs> TaskFailed;
-        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskInProgress;
-        public event ProgressibleTaskEventHandler<EventArgs> TaskSkipped;
-        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskInfo;
-        public event ProgressibleTaskEventHandler<ProgressTaskBlockingEventArgs> TaskBlockingRequest;
-        public event ProgressibleTaskEventHandler<ProgressTaskBlockingEventArgs> BeforeTaskBlockingRequest;
-        public event ProgressibleTaskEventHandler<ProgressTaskBlockingEventArgs> AfterTaskBlockingRequest;
+        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskStarted { add { m_decorated.TaskStarted += value; } remove { m_decorated.TaskStarted -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskFinished { add { m_decorated.TaskFinished += value; } remove { m_decorated.TaskFinished -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskCanceled { add { m_decorated.TaskCanceled += value; } remove { m_decorated.TaskCanceled -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskTerminated { add { m_decorated.TaskTerminated += value; } remove { m_decorated.TaskTerminated -= value; } }
+        public event ProgressibleTaskEventHandler<FailedTaskEventArgs> TaskFailed { add { m_decorated.TaskFailed += value; } remove { m_decorated.TaskFailed -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskInProgress { add { m_decorated.TaskInProgress += value; } remove { m_decorated.TaskInProgress -= value; } }
+        public event ProgressibleTaskEventHandler<EventArgs> TaskSkipped { add { m_decorated.TaskSkipped += value; } remove { m_decorated.TaskSkipped -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskEventArgs> TaskInfo { add { m_decorated.TaskInfo += value; } remove { m_decorated.TaskInfo -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskBlockingEventArgs> TaskBlockingRequest { add { m_decorated.TaskBlockingRequest += value; } remove { m_decorated.TaskBlockingRequest -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskBlockingEventArgs> BeforeTaskBlockingRequest { add { m_decorated.BeforeTaskBlockingRequest += value; } remove { m_decorated.BeforeTaskBlockingRequest -= value; } }
+        public event ProgressibleTaskEventHandler<ProgressTaskBlockingEventArgs> AfterTaskBlockingRequest { add { m_decorated.AfterTaskBlockingRequest += value; } remove { m_decorated.AfterTaskBlockingRequest -= value; } }
 
         public ReportDescriptionObjectDecorator(string reportColumnName, IInitializationObject decorated, string value, bool showInGui)
         {

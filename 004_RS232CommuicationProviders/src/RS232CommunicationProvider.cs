@@ -66,8 +66,7 @@ namespace RS232CommuicationProviders
 
         public string PortName { get { return m_portName; } }
         /// <summary>
-        /// This reflects whether a port object exists, not m_connected. A port that failed to close
-        /// stays reported as connected.
+        /// This reflects whether a port object exists, not m_connected. CloseSerialPort drops it.
         /// </summary>
         public bool Connected { get { return m_com != null; } }
         public SerialPort ComPort { get { return m_com; } }
@@ -86,8 +85,8 @@ namespace RS232CommuicationProviders
             return m_connected;
         }
         /// <summary>
-        /// Handlers are detached and the port is released only when the port is open. In every case
-        /// the name goes back to "Auto" and m_connected is cleared.
+        /// Handlers are detached and the port is closed only when the port is open. In every case
+        /// the port object is dropped, the name goes back to "Auto" and m_connected is cleared.
         /// </summary>
         public void CloseSerialPort()
         {
@@ -98,8 +97,8 @@ namespace RS232CommuicationProviders
                     m_com.ErrorReceived -= m_errorReceivedEventHandler;
                     m_com.DataReceived -= m_serialDataReceivedEventHandler;
                     m_com.Close();
-                    m_com = null;
                 }
+                m_com = null;
             }
             m_portName = m_origPortName;
             m_connected = false;

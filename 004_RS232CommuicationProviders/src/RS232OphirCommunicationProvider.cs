@@ -40,7 +40,7 @@ namespace RS232CommuicationProviders
 
         public string PortName { get { return m_portName; } }
         /// <summary>
-        /// This reflects whether a port object exists, not m_connected.
+        /// This reflects whether a port object exists, not m_connected. CloseSerialPort drops it.
         /// </summary>
         public bool Connected { get { return m_com != null; } }
         public SerialPort ComPort { get { return m_com; } }
@@ -62,8 +62,8 @@ namespace RS232CommuicationProviders
                     m_com.ErrorReceived -= m_errorReceivedEventHandler;
                     m_com.DataReceived -= m_serialDataReceivedEventHandler;
                     m_com.Close();
-                    m_com = null;
                 }
+                m_com = null;
             }
             m_portName = m_origPortName;
             m_connected = false;

@@ -33,6 +33,12 @@ namespace Talvovik.Tests.Rs232
                 // a port whose device does not answer the binary probe
                 Assert.Throws<RS232CommunicationProviderException>(() => stage.OpenSerialPort(silent.Port));
                 Assert.False(stage.Connected);
+                // a port name that does not open, on either provider
+                foreach (IRS232BasedController controller in new IRS232BasedController[] { stage, new BeamPeekController(SerialDevice.OpenLogger()) })
+                {
+                    Assert.Throws<RS232CommunicationProviderException>(() => controller.OpenSerialPort(Path.Combine(device.Folder, "none")));
+                    Assert.False(controller.Connected);
+                }
             }
         }
 

@@ -177,6 +177,7 @@ namespace Talvovik.Tests.Utils
             Directory.CreateDirectory(Path.Combine(m_dir, "a", "b", "c"));
             var fromStart = FileUtils.FindDirectoryUp(fileSystem, new DirectoryInfo(Path.Combine(m_dir, "a", "b", "c")), "target");
             Assert.Equal(Path.Combine(m_dir, "a", "target"), fromStart.FullName);
+            Assert.Null(FileUtils.FindDirectoryUp(fileSystem, new DirectoryInfo(m_dir), "found-nowhere"));
 
             var first = FileUtils.GetUniqueDirectoryInfoWithTimeStamp(fileSystem, m_dir, "yyyy", "run");
             var second = FileUtils.GetUniqueDirectoryInfoWithTimeStamp(fileSystem, m_dir, "yyyy", "run");

@@ -140,8 +140,14 @@ namespace Talvovik.Tests.Utils
 
             var decorated = new ReportDescriptionObjectDecorator("column", ok, "value", true);
             Assert.Equal("ok", decorated.ID);
-            decorated.Init();
+            // a composite relays the decorated step's events
+            var reporting = new CompositeInitalizationObject(null, null, new InitializationIdentityObjectBase("g", "report", 0, 0));
+            reporting.RegisterInitializationObjects(decorated);
+            var relayed = new List<string>();
+            reporting.TaskFinished += (s, e) => relayed.Add(((IInitializationObject)s).ID);
+            reporting.Init();
             Assert.Equal(3, ok.Runs);
+            Assert.Contains("ok", relayed);
 
             var component = new Component();
             // the flat list keeps one step of a type; the named list keeps both
