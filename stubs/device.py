@@ -12,6 +12,7 @@ KIND is one of BRALANIA, ATCA, GPStage, Robot, BSQ (binary protocol) or BeamPeek
 protocol); PATH is the pty end the device owns. It runs until killed.
 """
 import os
+import select
 import struct
 import sys
 import time
@@ -19,6 +20,8 @@ import time
 LETTERS = {'BRALANIA': b'A', 'ATCA': b'B', 'GPStage': b'C', 'Robot': b'D', 'BSQ': b'E'}
 ACK = b'O'
 MOVE_SECONDS = 0.2
+# an incomplete frame or line is dropped after this much silence (e.g. another kind's probe)
+SILENCE_SECONDS = 0.05
 
 
 class MotionDevice:
@@ -182,9 +185,9 @@ class BeamPeekDevice:
         while b'\r' in buffer:
             line, _, buffer = buffer.partition(b'\r')
             text = line.decode('ascii', 'replace')
-            if not text.startswith('$'):
+            if '$' not in text:
                 continue
-            reply = self.answer(text[1:])
+            reply = self.answer(text[text.index('$') + 1:])
             write(b'?\r' if reply is None else ('*' + reply + '\r').encode('ascii'))
         return buffer
 
@@ -231,6 +234,9 @@ def main():
         device = MotionDevice()
     buffer = b''
     while True:
+        if buffer and not select.select([fd], [], [], SILENCE_SECONDS)[0]:
+            buffer = b''
+            continue
         data = os.read(fd, 4096)
         if not data:
             time.sleep(0.01)

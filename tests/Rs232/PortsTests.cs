@@ -53,6 +53,8 @@ namespace Talvovik.Tests.Rs232
         {
             using (var device = new SerialDevice("ATCA"))
             {
+                // as "Auto" with several devices does, a profiler probes the stage first
+                Assert.Throws<RS232CommunicationProviderException>(() => new BeamPeekController(SerialDevice.OpenLogger()).OpenSerialPort(device.Port));
                 string bin = Path.GetDirectoryName(typeof(PortsTests).Assembly.Location);
                 string init = "var c = new RS232CommuicationProviders.ATCAMotionController(new Talvovik.Common.Utils.Logger()); " +
                               "System.Console.WriteLine(\"init: \" + c.InitController() + \" \" + c.PortName);";
