@@ -44,8 +44,8 @@ namespace Talvovik.Common.Geometry
         }
 
         /// <summary>
-        /// m_boundingBoxSize becomes the XY extent of all the given boxes. Grid cells are taken
-        /// only from the non-empty ones.
+        /// m_boundingBoxSize becomes the XY extent of the non-empty given boxes. Grid cells and
+        /// points are taken only from those; an empty box adds nothing.
         /// </summary>
         public BoundingCylinderMultiRes(BoundingBox[] boundingBoxs)
                                             : base(GetBoxMoltiResRects(boundingBoxs))
@@ -53,6 +53,8 @@ namespace Talvovik.Common.Geometry
             BoundingBox outerBox = new BoundingBox();
             for (int i = 0; i < boundingBoxs.Length; i++)
             {                
+                if (boundingBoxs[i].IsEmpty)
+                    continue;
                 outerBox.AddPoint(boundingBoxs[i].Min);
                 outerBox.AddPoint(boundingBoxs[i].Max);
                 AddPoint(boundingBoxs[i].Min);

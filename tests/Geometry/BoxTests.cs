@@ -167,6 +167,14 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(4, coarse.Length);
             Assert.All(coarse, b => Assert.Equal(5, b.Max.Z));
             Assert.Equal(new RectangleF(50, 0, 50, 50), coarse[2].ProjectToXYPlane());
+
+            // an empty box among the boxes adds nothing (slip 38)
+            var fromBoxes = new BoundingCylinderMultiRes(new[] { new BoundingBox(P(0, 0, 1), P(10, 10, 2)), new BoundingBox(), new BoundingBox(P(10, 0, 3), P(20, 10, 5)) });
+            Assert.Equal(1, fromBoxes.Min.Z);
+            Assert.Equal(5, fromBoxes.Max.Z);
+            var whole = Assert.Single(fromBoxes.GetBoxsByRes(1, 1));
+            Assert.Equal(P(0, 0, 1), whole.Min);
+            Assert.Equal(P(20, 10, 5), whole.Max);
         }
 
         [Fact]
