@@ -26,11 +26,13 @@ namespace Talvovik.Common.Geometry
 
         /// <summary>
         /// Makes a shallow copy: the list is new, but the clone's children are the same objects as
-        /// the original's.
+        /// the original's. The bounds are copied.
         /// </summary>
         protected BoundingBoxCompositeBase(BoundingBoxCompositeBase<T> other)
             : this(new List<T>(other.PointBoxes))
         {
+            m_min = other.m_min;
+            m_max = other.m_max;
         }
 
         protected override void MakeEmptyInternal()

@@ -272,7 +272,9 @@ namespace Talvovik.Common.Geometry
             }
 
             // m_path is the full-width outline used for hit testing. m_pinPointPath is 1 mm wide
-            // and feeds GetClosestPointOnSplinePath.
+            // and feeds GetClosestPointOnSplinePath. The paths they replace are released first.
+            if (m_path != null) m_path.Dispose();
+            if (m_pinPointPath != null) m_pinPointPath.Dispose();
             m_path = DrawingUtils.CreatePath(points, (float)(m_width * m_pathFactor));
             m_pinPointPath = DrawingUtils.CreatePath(points, (float)(1 * m_pathFactor));
         }

@@ -282,6 +282,7 @@ namespace Talvovik.Common.Geometry
                     yield return p;
 
                     t = idx2 + timeAfterC; //This is so as to account for the case where the interpolant is changed - t needs to reflect that.
+                    idx1 = idx2; // and so does the interpolant the walk goes on in
                     c = 0;
                 }
                 // After a segment change, accumulation restarts from 0 for the new segment.

@@ -53,7 +53,8 @@ namespace Talvovik.Common.Geometry
                 {
                     // Widen turns the centre curve into the outline of a stroke of the given
                     // width, so the path encloses an area and not just a line.
-                    path.Widen(new Pen(Brushes.Black, width));
+                    using (Pen pen = new Pen(Brushes.Black, width))
+                        path.Widen(pen);
                 }
                 catch (OutOfMemoryException)
                 {
@@ -91,8 +92,9 @@ namespace Talvovik.Common.Geometry
             Region reg = new Region();
             reg.MakeEmpty();
 
+            using (GraphicsPath path = CreatePath(points, width))
             {
-                reg.Union(CreatePath(points, width));
+                reg.Union(path);
             }
 
             return reg;
@@ -180,11 +182,12 @@ namespace Talvovik.Common.Geometry
             int lineWidth = Convert.ToInt32(10 * factor);
 
             float yDistance = Math.Abs(firstPoint.Y - secondPoint.Y);
-            System.Drawing.Drawing2D.GraphicsPath pathCentralLine =
+            using (System.Drawing.Drawing2D.GraphicsPath pathCentralLine =
                         DrawingUtils.CreatePath(new PointF[] { firstPoint, secondPoint },
-                        (lineWidth < yDistance) ? yDistance : lineWidth);
-
-            return DrawingUtils.IsPolygonContains(currentPoint, pathCentralLine);
+                        (lineWidth < yDistance) ? yDistance : lineWidth))
+            {
+                return DrawingUtils.IsPolygonContains(currentPoint, pathCentralLine);
+            }
         }
 
         /// <summary>

@@ -118,12 +118,14 @@ namespace Talvovik.Common.Geometry
         }
 
         /// <summary>
-        /// The grid is rebuilt from cloned cells, then the outer bounds are copied. This keeps the
-        /// original bounds even if the cell union differs.
+        /// The grid is rebuilt from cloned cells, then the cells' rectangles, the orientation and the
+        /// outer bounds are copied. This keeps the original bounds even if the cell union differs.
         /// </summary>
         protected GridBoundingBox(GridBoundingBox other)
             : this(other.GridBoxes)
         {
+            m_gridList = other.GridRects;
+            IsHorizontal = other.IsHorizontal;
             m_min = other.m_min;
             m_max = other.m_max;
         }

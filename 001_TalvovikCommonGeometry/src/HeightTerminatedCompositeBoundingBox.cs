@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 
@@ -20,6 +21,8 @@ namespace Talvovik.Common.Geometry
             int zIndex = 0;
             foreach (var column in recGrid)
             {
+                // GridYLenght is the longest column, as in GridBoundingBox.
+                GridYLenght = Math.Max(GridYLenght, column.Count);
                 List<BoundingBox> yGridBoxes = new List<BoundingBox>();
                 foreach (RectangleF rect in column)
                 {

@@ -110,9 +110,10 @@ namespace Talvovik.Common.Geometry
             {
                 float segmentSize = (float)GeometryUtils.DistanceBetweenTwoPoints(p, q);
                 // Converts epsilon from a distance into a fraction of the segment. Example:
-                // epsilon 0.5 on a segment of length 10 gives 0.05. A zero-length segment divides
-                // by zero.
-                epsilon /= segmentSize;
+                // epsilon 0.5 on a segment of length 10 gives 0.05. A zero-length segment is its
+                // one point, whatever the fraction.
+                if (segmentSize > 0)
+                    epsilon /= segmentSize;
                 // Add epsilon to lower bound if it was moved, otherwise subtract it from upper bound
                 float tIntersection = (tLowerBound != 0.0f) ? tLowerBound + epsilon : tUpperBound - epsilon;
                 intersection = new IntersectionResult(true, new Point3D(equation.GetX(tIntersection), equation.GetY(tIntersection), 0));

@@ -47,8 +47,8 @@ namespace Talvovik.Common.Geometry
             for (int i = 0; i < m_hList.Count; i++)
             {
                 // This is a Gaussian weight with sigma = theta, so neighbours far from the plane
-                // count less.
-                double s = Math.Exp(-(m_hList[i] * m_hList[i]) / (2 * sigSqr));
+                // count less. With theta 0 all heights are equal, and so are their weights.
+                double s = sigSqr > 0 ? Math.Exp(-(m_hList[i] * m_hList[i]) / (2 * sigSqr)) : 1;
                 s0 += s;
                 sZ += s * m_hList[i];
             }

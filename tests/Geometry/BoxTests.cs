@@ -133,6 +133,14 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(4, cells[0][0].Max.Z);
             Assert.Equal(4, cells[1][0].Max.Z);
             Assert.True(cells[0][1].IsEmpty);
+            // a copy keeps the cells' rectangles and orientation, and a composite's copy its bounds
+            var gridCopy = (GridBoundingBox)grid.Clone();
+            gridCopy.AddPoint(P(0.5, 1.5, 6));
+            Assert.Equal(6, gridCopy.GridBoxes[0][1].Max.Z);
+            Assert.True(gridCopy.IsHorizontal);
+            var compositeBase = new BoundingBoxCompositeBase<BoundingBox>(new List<BoundingBox> { new BoundingBox() });
+            compositeBase.AddPoint(P(1, 2, 3));
+            Assert.Equal(P(1, 2, 3), compositeBase.Clone().Max);
 
             var band = new HeightTerminatedBoundingBox(0, 10);
             band.AddPoint(P(1, 1, 5));
@@ -148,6 +156,7 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(double.MaxValue, terminated.PointBoxes[1].Min.Z);
             terminated.AddPoint(P(0.5, 0.5, 2));
             Assert.Equal(2, terminated.PointBoxes[0].Max.Z);
+            Assert.Equal(2, terminated.GridYLenght);
 
             var holder = new HolderMinHeightProvider(1) { HolderBoxs = new[] { new BoundingBox(P(0, 0, 0), P(2, 2, 6)) } };
             Assert.Equal(6, holder.GetMinHeight(P(1, 1, 0)));

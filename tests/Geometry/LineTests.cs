@@ -59,6 +59,9 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(5, entering.IntersectionPoint.Y, 5);
             var inside = LiangBarskyClipping.Clip(new PointF(2, 2), new PointF(4, 2), range, 1);
             Assert.Equal(3, inside.IntersectionPoint.X, 5);
+            var dot = LiangBarskyClipping.Clip(new PointF(3, 4), new PointF(3, 4), range, 0.5f);
+            Assert.True(dot.Intersected);
+            Assert.Equal(new Point3D(3, 4, 0), dot.IntersectionPoint);
             Assert.False(LiangBarskyClipping.Clip(new PointF(-10, 15), new PointF(10, 15), range, 0.5f).Intersected);
             Assert.False(LiangBarskyClipping.Clip(new PointF(-10, -5), new PointF(5, -20), range, 0.5f).Intersected);
         }

@@ -24,6 +24,10 @@ namespace Talvovik.Tests.Geometry
             Assert.Equal(1.5, spline.GetClosestTime(new PointF(15, 3)), 3);
             Assert.Equal(1.5, spline.GetTimeByLength(1, 2, 5, false), 2);
             Assert.Equal(-1, spline.GetTimeByLength(1, 2, 11, false));
+            // points a step length apart, also where a step ends on a segment boundary
+            var path = new CardinalSpline(Straight.Concat(new[] { new PointF(40, 0) }).ToArray()).GetPathLengthBased(2.8f).ToArray();
+            for (int i = 1; i < path.Length - 1; i++)
+                Assert.InRange(path[i].X - path[i - 1].X, 2.3, 3.3);
 
             spline.UpdatePinPoint(3, new PointF(30, 10));
             Assert.Equal(new PointF(30, 10), spline.CalcPoint(3));

@@ -18,6 +18,9 @@ namespace Talvovik.Tests.Interfaces
             Assert.Equal(-1, unknown.MirrorType);
             Assert.True(MirrorKind.GetMirrorFromName("T") == new MirrorKind("T"));
             Assert.True(MirrorKind.T != MirrorKind.NXA);
+            MirrorKind none = null;
+            Assert.True(none == null);
+            Assert.False(none != null);
             Assert.Equal("PYB", MirrorKind.PYB.ToString());
 
             var probe = new ProbeMirrorKind("ProbeI1", 45, "lens", 0);

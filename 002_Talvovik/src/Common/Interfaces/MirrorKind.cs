@@ -334,12 +334,11 @@ namespace Talvovik.Common.Interfaces
         /// </summary>
         /// <param name="m1">First parameter to compare.</param>
         /// <param name="m2">Oecond parameter to compare.</param>
-        /// <returns>true, if different from null, and if the mirror types are equal. false otherwise.</returns>
+        /// <returns>true, if both are null, or if both are different from null and the mirror types are equal. false otherwise.</returns>
         public static bool operator ==(MirrorKind m1, MirrorKind m2)
         {
-            var retVal = false;
-            // Two null operands return false, so (a == null) is false even when a is null. Use a
-            // (object) cast for null checks.
+            // Two null operands are equal, so (a == null) is true when a is null, the inverse of !=.
+            var retVal = (object)m1 == null && (object)m2 == null;
             if ((object)m1 != null && (object)m2 != null)
             {
                 retVal = m1.MirrorID == m2.MirrorID;
@@ -357,8 +356,7 @@ namespace Talvovik.Common.Interfaces
         public static bool operator !=(MirrorKind m1, MirrorKind m2)
         {
             var retVal = false;
-            // This is the exact inverse of == only when both operands are non-null. With both
-            // null, both operators return false.
+            // This is the exact inverse of ==: with both null, != returns false and == true.
             if ((object)m1 != null && (object)m2 != null)
             {
                 retVal = m1.MirrorID != m2.MirrorID;
