@@ -212,7 +212,7 @@ def feed_binary(device, letter, buffer, write):
         # data packets go one a write, apart, so the host reads each on its own
         for index, reply in enumerate(device.handle(command)):
             if index:
-                time.sleep(0.03)
+                time.sleep(0.1)
             write(reply)
     return buffer
 

@@ -56,7 +56,7 @@ int GetDiskFreeSpaceExA(const char *root, int64_t *free_to_caller, int64_t *tota
 	return 1;
 }
 
-int CreateSymbolicLink(const char *link_name, const char *target, int flags)
+unsigned char CreateSymbolicLink(const char *link_name, const char *target, int flags)
 {
 	(void)flags;
 	return symlink(target, link_name) == 0;
@@ -113,8 +113,8 @@ int SetCursorPos(int x, int y)
 
 /* shell32 */
 
-int64_t ShellExecute(int32_t window, const char *operation, const char *file, const char *parameters,
-		     const char *directory, int64_t show)
+intptr_t ShellExecute(int32_t window, const char *operation, const char *file, const char *parameters,
+		      const char *directory, int show)
 {
 	const char *log_name = getenv("TALVOVIK_SHELL_EXECUTE_LOG");
 	FILE *log;
@@ -122,8 +122,8 @@ int64_t ShellExecute(int32_t window, const char *operation, const char *file, co
 	(void)window;
 	if (log_name == NULL || (log = fopen(log_name, "a")) == NULL)
 		return 2; /* ERROR_FILE_NOT_FOUND: nothing can carry the request out */
-	fprintf(log, "%s\t%s\t%s\t%s\t%lld\n", operation ? operation : "", file ? file : "",
-		parameters ? parameters : "", directory ? directory : "", (long long)show);
+	fprintf(log, "%s\t%s\t%s\t%s\t%d\n", operation ? operation : "", file ? file : "",
+		parameters ? parameters : "", directory ? directory : "", show);
 	fclose(log);
 	return 42; /* above 32: success */
 }

@@ -30,12 +30,15 @@ namespace Talvovik.Common.Utils
         private void OnWorkFinished(IAsyncResult result)
         {
             // EndInvoke runs under SyncObject so it does not race with Stop or Dispose clearing
-            // the invoker.
+            // the invoker. Once Stop has ended the work it has also reported the finish.
+            bool stopped;
             lock (SyncObject)
             {
+                stopped = m_invoker == null;
                 EndInvoke();
             }
-            FireActionFinished();
+            if (!stopped)
+                FireActionFinished();
         }
 
         protected virtual void EndInvoke()
@@ -70,7 +73,10 @@ namespace Talvovik.Common.Utils
 
         public override void Dispose()
         {
-            EndInvoke();
+            lock (SyncObject)
+            {
+                EndInvoke();
+            }
         }
 
     }

@@ -64,8 +64,10 @@ namespace Talvovik.Common.Utils
                 {
                     StopInternal();
                     // Setting a failure makes the finished state Error, so a stopped action never
-                    // reads as Completed.
-                    FailureException = new Exception("Stop requested");
+                    // reads as Completed. A failure already recorded, such as a start handler's, is
+                    // kept.
+                    if (FailureException == null)
+                        FailureException = new Exception("Stop requested");
                 }
                 catch (Exception exc)
                 {

@@ -53,9 +53,11 @@ namespace Talvovik.Common.Utils
                 }
                 catch (Exception exc)
                 {
-                    // Errors from the subclass or file handlers are logged, not turned into a
-                    // failure.
+                    // Errors from the subclass or file handlers are logged and end the action with
+                    // that failure, as a file that was not created does.
                     m_log.Log(exc);
+                    FailureException = exc;
+                    m_allFilesCreated = allFilesCreated = true;
                 }
             }
             // Fired outside the lock so handlers can take other locks.

@@ -77,11 +77,19 @@ namespace Talvovik.Common.Utils
                  throw new Exception("Empty scan managers list.");
 
              // Queues waiting from an earlier run are dropped, so old add or remove requests
-             // cannot reach the new set of managers.
-             ClearLists();
-             foreach(IActionManager mngr in list)
+             // cannot reach the new set of managers. The managers of that run are unhooked first,
+             // and the lists change under the lock that a running pass holds.
+             lock (m_scansList)
              {
-                 AddManagerInternal(mngr);
+                 foreach (IActionManager mngr in m_scansList)
+                 {
+                     UnregisterManagerInternal(mngr);
+                 }
+                 ClearLists();
+                 foreach(IActionManager mngr in list)
+                 {
+                     AddManagerInternal(mngr);
+                 }
              }
              StartScheduling();
          }
@@ -341,7 +349,8 @@ namespace Talvovik.Common.Utils
                                     // is not a FatalException, it ends the scheduler thread.
                                     currActionManager.Stop(rse);
                                     lock (m_removeQueue)
-                                        m_removeQueue.Enqueue(currActionManager);
+                                        if (!m_removeQueue.Contains(currActionManager)) // an Error result queued it already
+                                            m_removeQueue.Enqueue(currActionManager);
                                         //Cannot remove indexed elementes since during this state the operator stop things
 
                                     WriteLog(Logger.Severity.Error, string.Format("Failed to run Action Manager {0}", currActionManager.ID));
@@ -427,8 +436,16 @@ namespace Talvovik.Common.Utils
                     {
                         m_Log.Log(mngrExc);
                     }
-                    // The manager is told it was removed, even if it already finished normally.
-                    mngr.Stop(new ManagerRemovedException());
+                    // The manager is told it was removed, even if it already finished normally. An
+                    // exception from its Stop is logged, as in Stop, and the removal goes on.
+                    try
+                    {
+                        mngr.Stop(new ManagerRemovedException());
+                    }
+                    catch (Exception ex)
+                    {
+                        WriteLog(Logger.Severity.Error, "Exception during stopping the action. " + ex.ToString());
+                    }
                     
                     m_scansList.Remove(mngr);
                 }

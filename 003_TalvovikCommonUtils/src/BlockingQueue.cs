@@ -104,6 +104,9 @@ namespace Talvovik.Common.Utils
                         throw new ExceptionBlockingQueueEnd();
                     }
                 }
+                else if (!m_canAdd)
+                    // Closed by a reader that met the end: every later reader meets it too.
+                    throw new ExceptionBlockingQueueEnd();
                 else
                     throw new InvalidOperationException("Queue Closed");
             }

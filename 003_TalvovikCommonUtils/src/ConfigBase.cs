@@ -126,8 +126,8 @@ namespace Talvovik.Common.Utils
             catch (Exception ex)
             {
                 // If the element is missing, node is null. The NullReferenceException is caught,
-                // and building this message then throws again because it reads node.InnerText.
-                throw new ConfigException(string.Format("Can not parse key value '{0}' to Int. Key name: <{1}> Section name: <{2}>", node.InnerText, elementName, parentNode.Name), ex);
+                // and the message shows the missing value as empty.
+                throw new ConfigException(string.Format("Can not parse key value '{0}' to Int. Key name: <{1}> Section name: <{2}>", node?.InnerText, elementName, parentNode.Name), ex);
             }
 
 
@@ -208,7 +208,7 @@ namespace Talvovik.Common.Utils
             }
             catch (Exception ex)
             {
-                throw new ConfigException(string.Format("Can not parse key value '{0}' to Float. Key name: <{1}> Section name: <{2}>", node.InnerText, elementName, parentNode.Name), ex);
+                throw new ConfigException(string.Format("Can not parse key value '{0}' to Float. Key name: <{1}> Section name: <{2}>", node?.InnerText, elementName, parentNode.Name), ex);
             }
         }
 
@@ -235,7 +235,7 @@ namespace Talvovik.Common.Utils
             }
             catch (Exception ex)
             {
-                throw new ConfigException(string.Format("Can not parse key value '{0}' to PointF. Key name: <{1}> Section name: <{2}>", node.InnerText, elementName, parentNode.Name), ex);
+                throw new ConfigException(string.Format("Can not parse key value '{0}' to PointF. Key name: <{1}> Section name: <{2}>", node?.InnerText, elementName, parentNode.Name), ex);
             }
         }
 
@@ -305,10 +305,10 @@ namespace Talvovik.Common.Utils
 
             List<PointF> list = new List<PointF>();
 
-            // Each match needs a decimal point in both numbers and a following semicolon, and must
-            // carry no sign. The trailing ".*" also swallows the rest of the line, so the pattern
-            // matches at most once per line.
-            foreach (Match match in Regex.Matches(data, @"\s*(\d+\.\d+)\s*,\s*(\d+\.\d+)\s*;.*"))
+            // Each match needs a decimal point in both numbers and a following semicolon; a number
+            // may carry a minus sign. The trailing ".*" also swallows the rest of the line, so the
+            // pattern matches at most once per line.
+            foreach (Match match in Regex.Matches(data, @"\s*(-?\d+\.\d+)\s*,\s*(-?\d+\.\d+)\s*;.*"))
             {
                 list.Add(new PointF(
                     Single.Parse(match.Groups[1].Value, NumberFormatInfo.InvariantInfo),
@@ -337,7 +337,7 @@ namespace Talvovik.Common.Utils
             }
             catch (Exception ex)
             {
-                throw new ConfigException(string.Format("Can not parse key value '{0}' to Boolean. Key name: <{1}> Section name: <{2}>", node.InnerText, elementName, parentNode.Name), ex);
+                throw new ConfigException(string.Format("Can not parse key value '{0}' to Boolean. Key name: <{1}> Section name: <{2}>", node?.InnerText, elementName, parentNode.Name), ex);
             }
         }
 
@@ -450,7 +450,7 @@ namespace Talvovik.Common.Utils
             }
             catch (Exception ex)
             {
-                throw new ConfigException(string.Format("Can not parse key value {0} to RectangleF (left,top,width,height). Key name: {1} Section name: {2}", node.InnerText, elementName, parentNode.Name), ex);
+                throw new ConfigException(string.Format("Can not parse key value {0} to RectangleF (left,top,width,height). Key name: {1} Section name: {2}", node?.InnerText, elementName, parentNode.Name), ex);
             }
         }
 
@@ -470,7 +470,7 @@ namespace Talvovik.Common.Utils
             }
             catch (Exception ex)
             {
-                throw new ConfigException(string.Format("Can not parse key value {0} to Point3D (X,Y,Z). Key name: {1} Section name: {2}", node.InnerText, elementName, parentNode.Name), ex);
+                throw new ConfigException(string.Format("Can not parse key value {0} to Point3D (X,Y,Z). Key name: {1} Section name: {2}", node?.InnerText, elementName, parentNode.Name), ex);
             }
         }
 

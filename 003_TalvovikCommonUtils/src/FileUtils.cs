@@ -7,6 +7,7 @@ namespace Talvovik.Common.Utils
     public class FileUtils
     {
         [DllImport("kernel32.dll")]
+        [return: MarshalAs(UnmanagedType.I1)] // BOOLEAN, one byte
         private static extern bool CreateSymbolicLink(string lpSymlinkFileName, string lpTargetFileName, int dwFlags);
 
         /// <summary>

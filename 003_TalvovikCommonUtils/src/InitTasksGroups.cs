@@ -11,16 +11,15 @@ namespace Talvovik.Common.Utils
         /// <summary>
         /// Data Processing Modules
         /// </summary>
-        DataProcessingModules ,
+        DataProcessingModules = 1,
         /// <summary>
-        /// With [Flags] but no explicit values these members count 0, 1, 2, 3..., so combining them
-        /// with bitwise OR gives ambiguous results.
+        /// With [Flags] each member has a bit of its own, so members combine with bitwise OR.
         /// </summary>
-        Smart ,
-        Motion ,
-        System,
-        Video,
-        Scanner,
-        Modules
+        Smart = 2,
+        Motion = 4,
+        System = 8,
+        Video = 16,
+        Scanner = 32,
+        Modules = 64
     }
 }

@@ -243,9 +243,9 @@ namespace Talvovik.Common.Utils
 
             if (m_log != null)
             {
-                // Assumes the error holds an exception; an error without one is passed to the
-                // logger as null.
-                m_log.Log(args.Error.ErrorException);
+                // Only an error that holds an exception has one to log.
+                if (args.Error != null && args.Error.ErrorException != null)
+                    m_log.Log(args.Error.ErrorException);
                 m_log.Log(Logger.Severity.Debug, iObject.ID, "Failed to complete:", iObject.ID);
             }
 
@@ -343,7 +343,7 @@ namespace Talvovik.Common.Utils
             {
                 // Finishing forces the sender's error to null and this object's state to Ok with
                 // the extra state.
-                OnTaskFinished(initializationObject, new ProgressTaskEventArgs("Scan succeeded"));
+                OnTaskFinished(initializationObject, new ProgressTaskEventArgs(description));
             }
         }
 

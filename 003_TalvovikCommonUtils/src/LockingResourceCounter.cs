@@ -24,7 +24,7 @@ namespace Talvovik.Common.Utils
         public LockingResourceCounter(int maxSimultaneousLocks)
         {
             this.m_maxSimultaneousLocks = maxSimultaneousLocks;
-            m_lockersDict = new Dictionary<object, bool>(m_maxSimultaneousLocks);
+            m_lockersDict = new Dictionary<object, bool>(System.Math.Max(m_maxSimultaneousLocks, 0));
         }
 
         /// <summary>

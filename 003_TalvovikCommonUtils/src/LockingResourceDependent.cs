@@ -54,7 +54,9 @@ namespace Talvovik.Common.Utils
             lock (this)
             {
                 // The lock is taken only when every depending resource is already held by someone;
-                // this checks that they are locked, not who holds them.
+                // this checks that they are locked, not who holds them. A caller that holds the
+                // lock already keeps it.
+                bool alreadyHeld = m_owner == caller;
                 rc = base.TryLock(caller);
                 if (rc)
                 {
@@ -64,12 +66,13 @@ namespace Talvovik.Common.Utils
                         if(!m_dependingResources[i].isLocked())
                         {
                             //We have to wait for the other resorce to free.
-                            Release(caller);
+                            if (!alreadyHeld)
+                                Release(caller);
                             foreach(LockingResourceNotifier notifier in m_dependingResources)
                             {
-                                // Every refused call adds another subscription; if it is refused
-                                // several times before a lock happens, the success event is raised
-                                // once for each subscription.
+                                // Subscribed once however often the call is refused, so a lock
+                                // raises the success event once.
+                                notifier.OnLockAcquired -= resource_OnLockAcquired;
                                 notifier.OnLockAcquired += resource_OnLockAcquired;
                             }
                             // Returning false does not mean a final failure:

@@ -143,9 +143,10 @@ namespace Talvovik.Common.Utils
         /// </summary>
         public void Update()
         {
-            // This only sifts the root down. It restores order when the root's priority has got
-            // worse, but not when some other node's priority has changed.
-            BubbleDown(0);
+            // Sifts every parent down, from the last one to the root, which restores the order
+            // whichever nodes' priorities have changed.
+            for (int i = m_size / 2 - 1; i >= 0; i--)
+                BubbleDown(i);
         }
 
         /// <summary>

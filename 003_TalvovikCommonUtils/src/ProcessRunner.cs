@@ -400,17 +400,21 @@ namespace Talvovik.Common.Utils
 		/// <returns>Process success</returns>
 		public virtual bool RunProcessSync(ProcessRunnerArguments arguments)
 		{
-			// Output is redirected but never read here, so a tool that writes a lot can fill the
-			// pipe and stall until the timeout.
+			// Output is redirected and drained unread, so a tool that writes a lot never fills the
+			// pipe and stalls.
 			ProcessStartInfo psi = CreatePsi(arguments);
 
-			var p = new Process();
-			p.StartInfo = psi;
-			p.Start();
+			using (var p = new Process())
+			{
+				p.StartInfo = psi;
+				p.Start();
+				p.BeginOutputReadLine();
+				p.BeginErrorReadLine();
 
-			// A timeout returns false and leaves the process running; ExitCode is read only after
-			// a completed wait.
-			return p.WaitForExit(arguments.Timeout) && p.ExitCode == 0;
+				// A timeout returns false and leaves the process running; ExitCode is read only after
+				// a completed wait.
+				return p.WaitForExit(arguments.Timeout) && p.ExitCode == 0;
+			}
 		}
 
 		/// <summary>

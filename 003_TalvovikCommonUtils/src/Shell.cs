@@ -8,12 +8,11 @@ namespace Talvovik.Common.Utils
 	public class Shell 
 	{
 		/// <summary>
-		/// The C# long types here are 64-bit while the native handle, return value and show flag
-		/// are pointer-sized or int, so the marshalled widths do not line up with the native
-		/// signature.
+		/// The return value is the pointer-sized instance handle and the show flag an int, as in the
+		/// native signature.
 		/// </summary>
 		[DllImport("shell32.dll", EntryPoint = "ShellExecute")]
-		public static extern long Execute(Int32 hWnd, string lpOperation, string lpFile, string lpParameters, string lpDirectory, long nShowCmd);
+		public static extern IntPtr Execute(Int32 hWnd, string lpOperation, string lpFile, string lpParameters, string lpDirectory, int nShowCmd);
 
 		/// <summary>
 		/// These values duplicate each other: SW_SHOWNORMAL equals SW_SCROLLCHILDREN, and

@@ -112,7 +112,7 @@ namespace Talvovik.Common.Utils
                 }
 
                 // A Thread can be started only once, so repeated sets must return here; a set of
-                // false never starts the threads and leaves them unstarted for good.
+                // false leaves the threads unstarted until a set of true.
                 if (m_startWait)
                 {
                     return;
@@ -120,8 +120,11 @@ namespace Talvovik.Common.Utils
 
                 m_startWait = value;
 
-				m_producerThread.Start();
-				m_consumerThread.Start();
+				if (m_startWait)
+				{
+					m_producerThread.Start();
+					m_consumerThread.Start();
+				}
 			}
 		}
 
@@ -186,7 +189,9 @@ namespace Talvovik.Common.Utils
 
 		public virtual void Dispose()
 		{
-			StopInternal();
+			// Threads that never started have nothing to stop.
+			if (m_startWait)
+				StopInternal();
 			m_objectDequeued.Close();
 			m_objectReady.Close();
 			m_objectEnqueued.Close();

@@ -54,10 +54,9 @@ namespace RS232CommuicationProviders
         }
 
         /// <summary>
-        /// Throws NullReferenceException when the exception was built with a null inner exception,
-        /// as AddData does.
+        /// Null when the exception was built with a null inner exception, as AddData does.
         /// </summary>
-        public string InnerExceptionMessage => m_innerException.Message;
+        public string InnerExceptionMessage => m_innerException?.Message;
     }
 
     /// <summary>
@@ -567,8 +566,7 @@ namespace RS232CommuicationProviders
             : base(data, checkSum)
         {
             m_serializerDataType = BralaniaManagementCommunicationProvider.RawDataSerializerType;
-            // The list is never cleared, so a second Serialize call appends after the first three
-            // entries.
+            // The list is cleared on each Serialize, so it holds the three entries of the last one.
             m_result = new List<ushort>();
         }
 
@@ -576,6 +574,7 @@ namespace RS232CommuicationProviders
         {
             const byte sizeInBytes = 2;
 
+            m_result.Clear();
             var voltageInBytes = new Byte[sizeInBytes];
             var src = m_data[0];
             Array.Copy(src, dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);

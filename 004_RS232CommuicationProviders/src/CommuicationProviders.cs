@@ -15,6 +15,10 @@ namespace RS232CommuicationProviders
   public class BRALANIAController : RS232ControllerBase
   {
     const string BralaniaInitResponse = "\rA";
+    /// <summary>
+    /// Milliseconds without a new byte that end a packet; the board sends its packets further apart.
+    /// </summary>
+    const int PacketEndSilence = 20;
     IRS232DataSerializationManager m_serializationManager;
     SerializationFinishedEventHandler m_serializationManager_SerializationReady;
     string m_sentCommand;
@@ -50,9 +54,15 @@ namespace RS232CommuicationProviders
           if (buffer[0] == 'O')
             return;
 
-          // The buffer is sized from BytesToRead taken after the tag byte, so it holds only what
-          // has arrived so far. A packet split across events is handed over in pieces.
-          byte[] buff = new byte[m_rs232CommunicationProvider.ComPort.BytesToRead];
+          // A packet may arrive in pieces: its rest is awaited until no byte has come for
+          // PacketEndSilence ms, and the buffer is sized from what has arrived by then.
+          int received;
+          do
+          {
+            received = m_rs232CommunicationProvider.ComPort.BytesToRead;
+            Thread.Sleep(PacketEndSilence);
+          } while (m_rs232CommunicationProvider.ComPort.BytesToRead != received);
+          byte[] buff = new byte[received];
           
           if (m_rs232CommunicationProvider.ComPort.IsOpen)
           {

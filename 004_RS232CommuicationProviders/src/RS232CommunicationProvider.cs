@@ -262,8 +262,8 @@ namespace RS232CommuicationProviders
 
         /// <summary>
         /// The response string is used only as a retry counter here: each reconnect appends "1", so
-        /// at most one resend follows the first failure. The exception is still thrown to the
-        /// caller even when that resend succeeds.
+        /// at most one resend follows the first failure. The exception is thrown to the caller
+        /// unless that resend succeeds.
         /// </summary>
         public void TryToSendCommand(string response, params byte[] command)
         {
@@ -281,7 +281,8 @@ namespace RS232CommuicationProviders
             catch (Exception ex)
             {
                 exception = ex;
-                m_log.Log(Logger.Severity.Error, string.Format("exception on TryToSendCommand (port {0}) {1}", m_portName, response));
+                if (m_log != null)
+                    m_log.Log(Logger.Severity.Error, string.Format("exception on TryToSendCommand (port {0}) {1}", m_portName, response));
 
                 if (m_com.IsOpen)
                 {
@@ -289,7 +290,10 @@ namespace RS232CommuicationProviders
                     OpenSerialPort(m_portName, m_log);
                     Thread.Sleep(10);
                     if(response.Length<2)
+                    {
                         TryToSendCommand(response + "1",command);
+                        exception = null;
+                    }
                 }
             }
 
@@ -352,7 +356,8 @@ namespace RS232CommuicationProviders
                 {
                     // responseBuffer is always still empty at this point, because ReadTo threw
                     // before it was assigned.
-                    m_log.Log(Logger.Severity.Info, string.Format("Bad or No response from the BRALANIA controller. Response should be '{0}' and not '{1}'.", response, responseBuffer));
+                    if (m_log != null)
+                        m_log.Log(Logger.Severity.Info, string.Format("Bad or No response from the BRALANIA controller. Response should be '{0}' and not '{1}'.", response, responseBuffer));
                     throw;
                 }
             }
@@ -425,7 +430,8 @@ namespace RS232CommuicationProviders
                 catch(Exception ex)
                 {
                     exception = ex;
-                    m_log.Log(Logger.Severity.Error, string.Format("exception on SendCommandAndTakeDataNoBug (port {0}) {1}", m_portName,response));
+                    if (m_log != null)
+                        m_log.Log(Logger.Severity.Error, string.Format("exception on SendCommandAndTakeDataNoBug (port {0}) {1}", m_portName,response));
                     if (m_com.IsOpen)
                     {
                         m_com.Close();
@@ -488,7 +494,8 @@ namespace RS232CommuicationProviders
                 catch(Exception ex)
                 {
                     exception = ex;
-                    m_log.Log(Logger.Severity.Error, string.Format("exception on SendCommandAndTakeData (port {0}) {1}", m_portName,response));
+                    if (m_log != null)
+                        m_log.Log(Logger.Severity.Error, string.Format("exception on SendCommandAndTakeData (port {0}) {1}", m_portName,response));
                     if (m_com.IsOpen)
                     {
                         m_com.Close();
@@ -526,7 +533,8 @@ namespace RS232CommuicationProviders
                 }
                 catch (Exception ex)
                 {
-                    m_log.Log(Logger.Severity.Error, string.Format("exception: {0}", ex.ToString()));
+                    if (m_log != null)
+                        m_log.Log(Logger.Severity.Error, string.Format("exception: {0}", ex.ToString()));
                     continue;
                 }
                 return;
@@ -563,7 +571,8 @@ namespace RS232CommuicationProviders
                     {
                         OpenSerialPort(m_portName, m_log);
                         Thread.Sleep(20);
-                        m_log.Log(Logger.Severity.Info, string.Format("SendRecieve, reopen port:{0}", m_portName));
+                        if (m_log != null)
+                            m_log.Log(Logger.Severity.Info, string.Format("SendRecieve, reopen port:{0}", m_portName));
                     }
                     
                     for (tryIndex = 0; tryIndex < RESEND_ATTEMPTS; tryIndex++)
@@ -581,7 +590,8 @@ namespace RS232CommuicationProviders
                         if (respBuffer == "?")
                         {
                             isBufferSizeErr = true;
-                            m_log.Log(Logger.Severity.Error, string.Format("read ???"));
+                            if (m_log != null)
+                                m_log.Log(Logger.Severity.Error, string.Format("read ???"));
                         }
                         else if (respBuffer == "")
                         {
@@ -614,13 +624,13 @@ namespace RS232CommuicationProviders
                             }
                             byte[] retData = new byte[actualDataBufferLength - realDataLength];
                             Array.Copy(responseData, realDataLength + 1, retData, 0, actualDataBufferLength - realDataLength);
-                            // This reads retData[0..3], so the computed payload must be at least
-                            // four bytes long.
-                            if (retData[0] == 0 && retData[1] == '?' && retData[2] == 'U' && retData[3] == 'C')
+                            // A payload shorter than four bytes is no unknown-command reply. A
+                            // reply whose checksum never fitted is not returned.
+                            if (retData.Length >= 4 && retData[0] == 0 && retData[1] == '?' && retData[2] == 'U' && retData[3] == 'C')
                             {
                                 isUnknownCommand = true;
                             }
-                            else
+                            else if (isCheckSum)
                             {
                                 return retData;
                             }
@@ -635,7 +645,8 @@ namespace RS232CommuicationProviders
                 catch (Exception ex)
                 {
                     exception = ex;
-                    m_log.Log(Logger.Severity.Error, string.Format("exception on SendRecieve:[{2}]  (port {0}) {1}", m_portName, response,ex.ToString()));
+                    if (m_log != null)
+                        m_log.Log(Logger.Severity.Error, string.Format("exception on SendRecieve:[{2}]  (port {0}) {1}", m_portName, response,ex.ToString()));
 
                     // HResult values are compared directly here. One value reopens the port
                     // without closing it first, and two others leave the current port open and

@@ -211,7 +211,8 @@ namespace RS232CommuicationProviders
                 }
                 catch (Exception)
                 {
-                    m_log.Log(Logger.Severity.Info, string.Format("Bad or No response from the Ophir Device. "));
+                    if (m_log != null)
+                        m_log.Log(Logger.Severity.Info, string.Format("Bad or No response from the Ophir Device. "));
                     throw;
                 }
             }

@@ -76,5 +76,23 @@ namespace Talvovik.Tests.Rs232
                 board.CloseSerialPort();
             }
         }
+
+        /// <summary>A board whose version packet reaches the port in two pieces, as a serial line may deliver it.</summary>
+        [Fact]
+        public void APacketArrivingInPiecesIsReadWhole()
+        {
+            const string board = "-c \"import os, sys, time\nfd = os.open(sys.argv[1], os.O_RDWR | os.O_NOCTTY)\n" +
+                                 "body = bytes([0, 1, 0, 1, 0]) + (3500).to_bytes(4, 'little')\npacket = bytes([8]) + body + bytes([(8 + sum(body)) % 256])\n" +
+                                 "while True:\n    data = os.read(fd, 100)\n    if data[:2] == bytes([255, 255]):\n        os.write(fd, b'\\rA')\n" +
+                                 "    else:\n        os.write(fd, b'O')\n        time.sleep(0.05)\n        os.write(fd, packet[:4])\n        time.sleep(0.01)\n        os.write(fd, packet[4:])\" {0}";
+            using (var device = new SerialDevice("python3", board))
+            {
+                var controller = new BRALANIAController(OnReady, SerialDevice.OpenLogger());
+                controller.OpenSerialPort(device.Port);
+                controller.GetControllerVersion();
+                Assert.Equal("3.5", Next());
+                controller.CloseSerialPort();
+            }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
@@ -33,6 +34,9 @@ namespace Talvovik.Tests.Rs232
                 // a port whose device does not answer the binary probe
                 Assert.Throws<RS232CommunicationProviderException>(() => stage.OpenSerialPort(silent.Port));
                 Assert.False(stage.Connected);
+                // nor the profiler's, to a controller without a logger: the time-out is reported
+                var unanswered = Assert.Throws<RS232CommunicationProviderException>(() => new BeamPeekController(null).OpenSerialPort(device.Port));
+                Assert.IsType<TimeoutException>(unanswered.InnerException.InnerException);
                 // a port name that does not open, on either provider
                 foreach (IRS232BasedController controller in new IRS232BasedController[] { stage, new BeamPeekController(SerialDevice.OpenLogger()) })
                 {

@@ -60,6 +60,12 @@ namespace Talvovik.Tests.Rs232
                 Assert.Throws<AtcaMotionControllerException>(() => stage.SetPosition(181));
                 stage.CloseSerialPort();
             }
+
+            // a controller without a logger reports a lost line as a communication error
+            var loggerless = new GPStageController(null);
+            using (var device = new SerialDevice("GPStage"))
+                loggerless.OpenSerialPort(device.Port);
+            Assert.Throws<RS232CommunicationProviderException>(() => loggerless.SetPosition(10));
         }
 
         [Fact]

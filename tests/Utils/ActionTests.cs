@@ -164,6 +164,21 @@ namespace Talvovik.Tests.Utils
         }
     }
 
+    /// <summary>A manager whose Stop fails when the scheduler removes it.</summary>
+    class FailingStopManager : ListManager
+    {
+        public FailingStopManager(int id, params IAction[] actions) : base(id, actions)
+        {
+        }
+
+        public override void Stop(Exception e)
+        {
+            base.Stop(e);
+            if (e is ManagerRemovedException)
+                throw new InvalidOperationException("stop failed");
+        }
+    }
+
     /// <summary>U4-U6: actions, action managers with the scheduler, resource locks.</summary>
     public class ActionTests
     {
@@ -239,6 +254,15 @@ namespace Talvovik.Tests.Utils
             Assert.True(work.Worked);
             Assert.True(resource.TryLock(this));
             Assert.Equal(ActionState.Blocked, new WorkOnResource(resource).Execute());
+            // stopped while it works, it finishes once
+            var stopped = new WorkOnResource(new LockingResource());
+            int finishes = 0;
+            stopped.ActionFinished += x => Interlocked.Increment(ref finishes);
+            stopped.Execute();
+            stopped.Stop();
+            Thread.Sleep(200);
+            Assert.Equal(1, finishes);
+            Assert.Equal(ActionState.Error, stopped.State);
 
             var progressible = new CountingProgressibleAction();
             var background = new AsyncAction(progressible);
@@ -272,6 +296,20 @@ namespace Talvovik.Tests.Utils
             Assert.True(one.Succeeded);
             Assert.True(two.Succeeded);
             scheduler.Finish();
+
+            // a removed manager whose Stop throws does not end the scheduling
+            var first = new PendingAction();
+            var second = new PendingAction();
+            var removal = new ActionsScheduler("removal", true, log);
+            var finishedAfterRemoval = new ManualResetEvent(false);
+            removal.FinishedAll += (s, e) => finishedAfterRemoval.Set();
+            removal.Start(new FailingStopManager(5, first), new ListManager(6, second));
+            Thread.Sleep(100);
+            first.Finish();
+            Thread.Sleep(100);
+            second.Finish();
+            Assert.True(Wait(finishedAfterRemoval));
+            removal.Finish();
 
             // each manager waits for the resource the other's holder keeps
             var r1 = new LockingResource();
@@ -354,6 +392,11 @@ namespace Talvovik.Tests.Utils
             dependent.NotifyFailure();
             Assert.Equal(1, failures);
             Assert.False(state);
+            // its holder asking again while the resource it depends on is free keeps the lock
+            notifier.Release(b);
+            dependent.TryLock(a);
+            Assert.True(notifier.TryLock(b));
+            Assert.False(dependent.TryLock(c));
         }
     }
 }

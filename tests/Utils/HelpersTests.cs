@@ -24,6 +24,7 @@ namespace Talvovik.Tests.Utils
         public Rectangle Area { get { return ReadRectangle("scan", "area"); } set { WriteRectangle("scan", "area", value); } }
         public Point3D Offset { get { return ReadPoint3D("scan", "offset"); } }
         public bool Enabled { get { return ReadBool("scan", "enabled"); } }
+        public PointF[] Path { get { return ReadPoints("scan", "path"); } }
 
         public void WriteToMissingSection()
         {
@@ -97,8 +98,9 @@ namespace Talvovik.Tests.Utils
         public void SettingsReadBackWhatWasWritten()
         {
             string file = Path.Combine(m_dir, "settings.xml");
-            File.WriteAllText(file, "<settings><scan><lines>0x10</lines><offset>1.5,-2,3</offset><enabled>true</enabled></scan></settings>");
+            File.WriteAllText(file, "<settings><scan><lines>0x10</lines><offset>1.5,-2,3</offset><enabled>true</enabled><path>-1.5, 2.5;\n3.0,-4.0;</path></scan></settings>");
             var settings = new ScanSettings(file);
+            Assert.Equal(new[] { new PointF(-1.5f, 2.5f), new PointF(3, -4) }, settings.Path);
             Assert.Equal(16, settings.Lines);
             Assert.Equal(new Point3D(1.5, -2, 3), settings.Offset);
             Assert.True(settings.Enabled);
@@ -155,6 +157,8 @@ namespace Talvovik.Tests.Utils
 
             Assert.True(runner.RunProcessSync(new ProcessRunnerArguments("/bin/sh", null, m_dir, "-c \"exit 0\"", 0, new string[0]) { Timeout = 10000 }));
             Assert.False(runner.RunProcessSync(new ProcessRunnerArguments("/bin/sh", null, m_dir, "-c \"exit 3\"", 0, new string[0]) { Timeout = 10000 }));
+            // more output than a pipe holds
+            Assert.True(runner.RunProcessSync(new ProcessRunnerArguments("/bin/sh", null, m_dir, "-c \"head -c 300000 /dev/zero; head -c 300000 /dev/zero >&2\"", 0, new string[0]) { Timeout = 5000 }));
             Assert.Throws<ProcessRunnerException>(() => runner.RunProcess(new ProcessRunnerArguments("/no/such/program", null, m_dir, "", 0, new string[0])));
 
             // an action that finishes when the process has written its files
@@ -165,6 +169,16 @@ namespace Talvovik.Tests.Utils
             action.Process.RunProcess(new ProcessRunnerArguments("/bin/sh", null, m_dir, "-c \"sleep 0.2; touch made.txt\"", 1, new[] { Path.Combine(m_dir, "made.txt") }));
             Assert.True(finished.WaitOne(10000));
             Assert.Equal(ActionState.Completed, action.State);
+
+            // a file handler that throws ends the action in Error
+            var failing = new ProcessAction(new ProcessRunner(log), log, 1);
+            failing.OnFileCreated += (sender, file) => { throw new IOException("cannot read " + file); };
+            var failed = new ManualResetEvent(false);
+            failing.ActionFinished += a => failed.Set();
+            failing.Execute();
+            failing.Process.RunProcess(new ProcessRunnerArguments("/bin/sh", null, m_dir, "-c \"touch other.txt\"", 1, new[] { Path.Combine(m_dir, "other.txt") }));
+            Assert.True(failed.WaitOne(10000));
+            Assert.Equal(ActionState.Error, failing.State);
         }
 
         [Fact]

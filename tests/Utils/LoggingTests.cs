@@ -8,6 +8,23 @@ using Xunit;
 
 namespace Talvovik.Tests.Utils
 {
+    /// <summary>A producer/consumer pipeline that keeps what it consumed.</summary>
+    class IntPipeline : SimpleProducerConsumerProvider<int>
+    {
+        public readonly List<int> Processed = new List<int>();
+
+        public void Put(int value)
+        {
+            SetObjectForQueue(value);
+        }
+
+        protected override void ProcessProducedObjects(int value)
+        {
+            lock (Processed)
+                Processed.Add(value);
+        }
+    }
+
     /// <summary>U1-U3: loggers, the async logging pipeline and the queues under it.</summary>
     public class LoggingTests
     {
@@ -72,6 +89,15 @@ namespace Talvovik.Tests.Utils
             Thread.Sleep(50);
             idle.Dispose();
             Assert.Contains(File.ReadAllLines(empty), l => l.EndsWith("\t0 from 0 were written"));
+
+            // never started, it disposes; held back by StartWait = false, it starts when set to true
+            new IntPipeline().Dispose();
+            var pipeline = new IntPipeline();
+            pipeline.StartWait = false;
+            pipeline.StartWait = true;
+            pipeline.Put(5);
+            pipeline.Dispose();
+            Assert.Equal(new[] { 5 }, pipeline.Processed);
         }
 
         [Fact]
@@ -88,6 +114,8 @@ namespace Talvovik.Tests.Utils
             Assert.Throws<InvalidOperationException>(() => queue.Dequeue(50));
             queue.StopAdding();
             Assert.Throws<BlockingQueue<int>.ExceptionBlockingQueueEnd>(() => queue.Dequeue(50));
+            // so does every later reader
+            Assert.Throws<BlockingQueue<int>.ExceptionBlockingQueueEnd>(() => queue.Dequeue(50));
         }
 
         [Fact]
@@ -102,6 +130,16 @@ namespace Talvovik.Tests.Utils
                 popped.Add(queue.Pop());
             Assert.Equal(new[] { 1, 2, 3, 5, 7, 8, 9 }, popped);
             Assert.Throws<InvalidOperationException>(() => queue.Pop());
+
+            // Update reorders after a priority changed below the root
+            var priority = new[] { 1, 2, 3, 4, 5, 6 };
+            var byPriority = new PriorityQueue<int>(Comparer<int>.Create((a, b) => priority[a].CompareTo(priority[b])));
+            for (int i = 0; i < priority.Length; i++)
+                byPriority.Push(i);
+            priority[4] = 0;
+            byPriority.Update();
+            Assert.Equal(4, byPriority.Pop());
+            Assert.Equal(0, byPriority.Pop());
         }
     }
 }
