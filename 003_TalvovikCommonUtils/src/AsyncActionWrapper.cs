@@ -44,14 +44,15 @@ namespace Talvovik.Common.Utils
         protected override void m_backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // A worker error outranks cancellation, which outranks the wrapped action's own
-            // failure.
+            // failure. A cancelled run was stopped, and Stop has reported the finish already.
             if (e.Error != null)
                 FailureException = e.Error;
             else if (e.Cancelled)
                 FailureException = new ExceptionBase("Action was canceled by user");
             else
                 FailureException = m_action.FailureException;
-            FireActionFinished();
+            if (!e.Cancelled)
+                FireActionFinished();
         }
 
         protected override void m_backgroundWorker_DoWork(object sender, DoWorkEventArgs e)

@@ -117,6 +117,7 @@ namespace Talvovik.Tests.Utils
     class CountingProgressibleAction : ProgressibleAction
     {
         public int Steps;
+        public int StepDelay;
 
         protected override void DoExecute()
         {
@@ -124,6 +125,7 @@ namespace Talvovik.Tests.Utils
             {
                 Steps++;
                 OnTaskInProgress(this, new ProgressTaskEventArgs(i + 1, 3, "step"));
+                Thread.Sleep(StepDelay);
             }
             FireActionFinished();
         }
@@ -272,6 +274,15 @@ namespace Talvovik.Tests.Utils
             Assert.True(Wait(backgroundDone));
             Assert.Equal(3, progressible.Steps);
             Assert.Equal(ActionState.Completed, background.State);
+            // stopped while it works, it finishes once
+            var slow = new AsyncAction(new CountingProgressibleAction { StepDelay = 100 });
+            int slowFinishes = 0;
+            slow.ActionFinished += x => Interlocked.Increment(ref slowFinishes);
+            slow.Execute();
+            Thread.Sleep(50);
+            slow.Stop();
+            Thread.Sleep(500);
+            Assert.Equal(1, slowFinishes);
 
             var wrapped = new AsyncActionWrapper<InstantAction>(new InstantAction());
             var wrappedDone = new ManualResetEvent(false);
