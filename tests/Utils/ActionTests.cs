@@ -274,8 +274,9 @@ namespace Talvovik.Tests.Utils
             Assert.True(Wait(backgroundDone));
             Assert.Equal(3, progressible.Steps);
             Assert.Equal(ActionState.Completed, background.State);
-            // stopped while it works, it finishes once
-            var slow = new AsyncAction(new CountingProgressibleAction { StepDelay = 100 });
+            // stopped while it works, it cancels the wrapped action and finishes once
+            var slowSteps = new CountingProgressibleAction { StepDelay = 100 };
+            var slow = new AsyncAction(slowSteps);
             int slowFinishes = 0;
             slow.ActionFinished += x => Interlocked.Increment(ref slowFinishes);
             slow.Execute();
@@ -283,6 +284,7 @@ namespace Talvovik.Tests.Utils
             slow.Stop();
             Thread.Sleep(500);
             Assert.Equal(1, slowFinishes);
+            Assert.Equal(TaskState.Canceled, slowSteps.TaskLastState);
 
             var wrapped = new AsyncActionWrapper<InstantAction>(new InstantAction());
             var wrappedDone = new ManualResetEvent(false);
