@@ -298,11 +298,8 @@ namespace Talvovik.Common.Geometry
             fyMax = fyMax * (1 + yZoom) - fyMin * yZoom;
             fyMin = zoomedYMin;
             
-            double zMin = Min.Z;
-            double zMax = Max.Z;
-
-            float fzMin = (float)zMin;
-            float fzMax = (float)zMax;
+            float fzMin = (float)Min.Z;
+            float fzMax = (float)Max.Z;
 
             SliceZ(ref fzMin, ref fzMax, minHeight, maxHeight);
 
@@ -319,11 +316,8 @@ namespace Talvovik.Common.Geometry
             float fxMax = (float)(Max.X - (Max.X - Min.X) * xFromMax);
             float fyMin = (float)((Max.Y - Min.Y) * yFromMin + Min.Y);
             float fyMax = (float)(Max.Y - (Max.Y - Min.Y) * yFromMax);
-            double zMin = Min.Z;
-            double zMax = Max.Z;
-
-            float fzMin = (float)zMin;
-            float fzMax = (float)zMax;
+            float fzMin = (float)Min.Z;
+            float fzMax = (float)Max.Z;
 
             SliceZ(ref fzMin, ref fzMax, minHeight, maxHeight);
 
@@ -352,10 +346,8 @@ namespace Talvovik.Common.Geometry
             float fxMax = (float)(Max.X - (Max.X - Min.X) * xFromMax);
             float fyMin = (float)((Max.Y - Min.Y) * yFromMin + Min.Y);
             float fyMax = (float)(Max.Y - (Max.Y - Min.Y) * yFromMax);
-            double zMin = Min.Z;
-            double zMax = Max.Z;
-            float fzMin = (float)zMin;
-            float fzMax = (float)zMax;
+            float fzMin = (float)Min.Z;
+            float fzMax = (float)Max.Z;
             
             return new BoundingBox(new Point3D(fxMin, fyMin, fzMin), new Point3D(fxMax, fyMax, fzMax));
         }
@@ -458,16 +450,16 @@ namespace Talvovik.Common.Geometry
                     for (int k = 0; k < 2; k++)
                     {
                         // In total - 8 possible combinations to split by
-                        int x = (i * 2 + j) * 2 + k;
+                        int idx = (i * 2 + j) * 2 + k;
                         // Create a new box only if it hasn't been created yet
-                        if (boxes[x] == null)
+                        if (boxes[idx] == null)
                         {
-                            Point3D startDiff = new Point3D(Min.X + i * sizes.X,
+                            Point3D childMin = new Point3D(Min.X + i * sizes.X,
                                                             Min.Y + j * sizes.Y,
                                                             Min.Z + k * sizes.Z);
-                            Point3D endDiff = startDiff + sizes;
+                            Point3D childMax = childMin + sizes;
 
-                            boxes[x] = new BoundingBox(startDiff, endDiff);
+                            boxes[idx] = new BoundingBox(childMin, childMax);
                         }
                     }
                 }
@@ -520,24 +512,22 @@ namespace Talvovik.Common.Geometry
                     {
                         for (int j = 0; j < 3; j++)
                         {
-                            // The names are swapped: min keeps the largest projection and max
-                            // keeps the smallest.
-                            double min = double.MinValue;
-                            double max = double.MaxValue;
+                            double min = double.MaxValue;
+                            double max = double.MinValue;
                             Point3D eu = es[i].Cross(us[j]);
                             double dotProd = eu * (p1 - center);
-                            min = Math.Max(dotProd, min);
-                            max = Math.Min(dotProd, max);
+                            min = Math.Min(dotProd, min);
+                            max = Math.Max(dotProd, max);
                             dotProd = eu * (p2 - center);
-                            min = Math.Max(dotProd, min);
-                            max = Math.Min(dotProd, max);
+                            min = Math.Min(dotProd, min);
+                            max = Math.Max(dotProd, max);
                             dotProd = eu * (p3 - center);
-                            min = Math.Max(dotProd, min);
-                            max = Math.Min(dotProd, max);
+                            min = Math.Min(dotProd, min);
+                            max = Math.Max(dotProd, max);
 
                             double rad = halfSize.X * Math.Abs(eu.X) + halfSize.Y * Math.Abs(eu.Y) + halfSize.Z * Math.Abs(eu.Z);
                             // The projections are taken from the box center.
-                            if (max > rad || min < -rad)
+                            if (min > rad || max < -rad)
                             {
                                 return false;
                             }

@@ -216,19 +216,19 @@ namespace Talvovik.Common.Geometry
         {
             PointF minPoint = PointF.Empty;
             double minDistance = double.MaxValue;
-            point = new PointF(point.X * 10, point.Y * 10);
+            point = new PointF(point.X * m_pathFactor, point.Y * m_pathFactor);
             // Compares only against path vertices, so the result is always one of them, never a
             // point between vertices.
-            foreach (var pinPoints in m_pinPointPath.PathPoints)
+            foreach (var pathPoint in m_pinPointPath.PathPoints)
             {
-                double dist = GeometryUtils.DistanceBetweenTwoPoints(point, pinPoints);
+                double dist = GeometryUtils.DistanceBetweenTwoPoints(point, pathPoint);
                 if (dist < minDistance)
                 {
                     minDistance = dist;
-                    minPoint = pinPoints;
+                    minPoint = pathPoint;
                 }
             }
-            return new PointF(minPoint.X / 10, (minPoint.Y / 10));
+            return new PointF(minPoint.X / m_pathFactor, minPoint.Y / m_pathFactor);
         }
 
         public void Shift(PointF delta)

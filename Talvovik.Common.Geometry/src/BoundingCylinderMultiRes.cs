@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using Talvovik.Common.Geometry;
 
 namespace Talvovik.Common.Geometry
 {
@@ -104,8 +103,8 @@ namespace Talvovik.Common.Geometry
             // Only the width sets the radius, so a non-square area is trimmed to a circle of
             // diameter Width. With inverse, the radius shrinks by edgePercentSize: width 100 and
             // 0.1 give radius 45.
-            PointF center = new PointF((float)m_boundingBoxSize.X + m_boundingBoxSize.Width / 2.0f,
-                                      (float)m_boundingBoxSize.Y + m_boundingBoxSize.Height / 2.0f);
+            PointF center = new PointF(m_boundingBoxSize.X + m_boundingBoxSize.Width / 2.0f,
+                                      m_boundingBoxSize.Y + m_boundingBoxSize.Height / 2.0f);
 
             double radius = inverse ? m_boundingBoxSize.Width / 2.0f * (1 - edgePercentSize) : m_boundingBoxSize.Width / 2.0f;
 

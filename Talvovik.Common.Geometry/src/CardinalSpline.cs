@@ -277,9 +277,7 @@ namespace Talvovik.Common.Geometry
                         break;
                     }
 
-                    var p = p1.GetPoint(timeAfterC);
-
-                    yield return p;
+                    yield return p1.GetPoint(timeAfterC);
 
                     t = idx2 + timeAfterC; //This is so as to account for the case where the interpolant is changed - t needs to reflect that.
                     idx1 = idx2; // and so does the interpolant the walk goes on in
@@ -289,8 +287,7 @@ namespace Talvovik.Common.Geometry
                 lastLength = t == idx1 ? 0 : a1;
             }
             // The end point is always emitted, whatever the step length.
-            PointF endPoint = CalcPoint(endTime); //The last point on the path; Shouldn't depend on step length.
-            yield return endPoint;
+            yield return CalcPoint(endTime);
 
         }
 
@@ -360,11 +357,10 @@ namespace Talvovik.Common.Geometry
                 PointF p1 = m_points[i];
                 PointF p2 = m_points[i + 1];
                 PointF p3 = m_points[i + 2];
-                PolynomialXY interpolant = new PolynomialXY(new PointF[] { MultiplyRow(0, 0.5f, MATRIX_G, new PointF[] { p0, p1, p2, p3 }),
+                m_interpolants[i] = new PolynomialXY(new PointF[] { MultiplyRow(0, 0.5f, MATRIX_G, new PointF[] { p0, p1, p2, p3 }),
                                                                MultiplyRow(1, 0.5f, MATRIX_G, new PointF[] { p0, p1, p2, p3 }),
                                                                MultiplyRow(2, 0.5f, MATRIX_G, new PointF[] { p0, p1, p2, p3 }),
                                                                MultiplyRow(3, 0.5f, MATRIX_G, new PointF[] { p0, p1, p2, p3 }) });
-                m_interpolants[i] = interpolant;
             }
         }
 
@@ -411,7 +407,7 @@ namespace Talvovik.Common.Geometry
                 length = m_interpolants[idxStart].GetArcLength(uStart - idxStart, 1, pointsNum);
                 length += m_interpolants[idxEnd].GetArcLength(0, uEnd - idxEnd, pointsNum);
 
-                for (int i = GetIndex(uStart) + 1; i < idxEnd; i++)
+                for (int i = idxStart + 1; i < idxEnd; i++)
                 {
                     length += m_interpolants[i].GetArcLength(0, 1, pointsNum);
                 }
@@ -455,14 +451,13 @@ namespace Talvovik.Common.Geometry
             while (t <= m_points.Length - 1 && len < mm && uStart >= 0)
             {
                 t += timeStep;
-                float u = t;
-                if (u > m_points.Length - 1)
+                if (t > m_points.Length - 1)
                 {
                     len = CalcLength(uStart, m_points.Length - 1, 500);
                 }
                 else
                 {
-                    len = CalcLength(uStart, u, 500);
+                    len = CalcLength(uStart, t, 500);
                 }
                 if (t + timeStep >= m_points.Length - 1)
                 {

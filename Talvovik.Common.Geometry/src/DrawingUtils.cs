@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using Talvovik.Common.Geometry;
 using System.Drawing.Drawing2D;
 
 namespace Talvovik.Common.Geometry
@@ -22,44 +21,42 @@ namespace Talvovik.Common.Geometry
         /// </summary>
         public static void ResetPath(GraphicsPath path, PointF[] points, float width)
         {
+            // check validity of points - sometimes happens: NaN points: 
+            bool shouldRecalc = true;
+            foreach (PointF point in points)
             {
-                // check validity of points - sometimes happens: NaN points: 
-                bool shouldRecalc = true;
-                foreach (PointF point in points)
+                // float.NaN never equals itself in IEEE comparison, so float.Equals is used
+                // here because it treats NaN as equal to NaN.
+                if (point.X.Equals(float.NaN) || point.Y.Equals(float.NaN))
                 {
-                    // float.NaN never equals itself in IEEE comparison, so float.Equals is used
-                    // here because it treats NaN as equal to NaN.
-                    if (point.X.Equals(float.NaN) || point.Y.Equals(float.NaN))
-                    {
-                        shouldRecalc = false;
-                        break;
-                    }
+                    shouldRecalc = false;
+                    break;
                 }
+            }
 
-                if (!shouldRecalc)
-                    return;
+            if (!shouldRecalc)
+                return;
 
-                path.Reset();
+            path.Reset();
 
-                // The curve is added before the duplicate check, so a two-point degenerate input
-                // still leaves an unwidened curve in the path.
-                path.AddCurve(points);
+            // The curve is added before the duplicate check, so a two-point degenerate input
+            // still leaves an unwidened curve in the path.
+            path.AddCurve(points);
 
-                //check if points repeat themself
-                if ((points.Length == 2) && (points[0] == points[1]))
-                    return; 
+            //check if points repeat themself
+            if ((points.Length == 2) && (points[0] == points[1]))
+                return; 
 
-                try
-                {
-                    // Widen turns the centre curve into the outline of a stroke of the given
-                    // width, so the path encloses an area and not just a line.
-                    using (Pen pen = new Pen(Brushes.Black, width))
-                        path.Widen(pen);
-                }
-                catch (OutOfMemoryException)
-                {
-                    // path is too small (mostly the fault of the shape's points that concentrate too much)
-                }
+            try
+            {
+                // Widen turns the centre curve into the outline of a stroke of the given
+                // width, so the path encloses an area and not just a line.
+                using (Pen pen = new Pen(Brushes.Black, width))
+                    path.Widen(pen);
+            }
+            catch (OutOfMemoryException)
+            {
+                // path is too small (mostly the fault of the shape's points that concentrate too much)
             }
         }
 
@@ -139,7 +136,7 @@ namespace Talvovik.Common.Geometry
         public static List<List<RectangleF>> GetSplineRectsLines(PointF[] splinePoints, float WidthScan, float lineWidth)
         {
             // Uses a default growth factor of 1.1, so the scan region is 10% wider than WidthScan.
-            return GetSplineRectsLines(splinePoints, WidthScan, lineWidth, Convert.ToSingle(1.1));
+            return GetSplineRectsLines(splinePoints, WidthScan, lineWidth, 1.1f);
         }
 
         public static List<List<RectangleF>> GetSplineRectsLines(PointF[] splinePoints, float WidthScan, float lineWidth, float factor)
@@ -152,7 +149,7 @@ namespace Talvovik.Common.Geometry
             {
                 // Splits the region into scan rectangles grouped per line. Only contoursAndLines
                 // is returned; the intersected rectangles are collected and then dropped.
-                SplineSegmentation.CalculateLineScanSequence(reg, Convert.ToSingle(lineWidth), 
+                SplineSegmentation.CalculateLineScanSequence(reg, lineWidth, 
                     contoursAndLines, contourIntersectedRects, 5);
             }
 
@@ -179,10 +176,10 @@ namespace Talvovik.Common.Geometry
         {
             // For example, factor 3 gives a band 30 wide. If the two points differ in Y by more
             // than that, the Y difference is used instead.
-            int lineWidth = Convert.ToInt32(10 * factor);
+            int lineWidth = 10 * factor;
 
             float yDistance = Math.Abs(firstPoint.Y - secondPoint.Y);
-            using (System.Drawing.Drawing2D.GraphicsPath pathCentralLine =
+            using (GraphicsPath pathCentralLine =
                         DrawingUtils.CreatePath(new PointF[] { firstPoint, secondPoint },
                         (lineWidth < yDistance) ? yDistance : lineWidth))
             {

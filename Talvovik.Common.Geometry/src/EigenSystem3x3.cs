@@ -186,43 +186,43 @@ namespace Talvovik.Common.Geometry
             GenerateComplementBasis(u2, out u0, out u1);
             Point3D[] res = new Point3D[3];
 
-            Point3D delta = m * u0;
+            Point3D mTimesU = m * u0;
             // These are the entries of the 2x2 system (M - lambda*I) restricted to the basis u0,
             // u1. Its null vector gives the eigenvector's coordinates in that plane.
-            double[] delta0 = { eigenVals[i2] - Dot(u0, delta),
-                                Dot(u1, delta),
+            double[] entries0 = { eigenVals[i2] - Dot(u0, mTimesU),
+                                Dot(u1, mTimesU),
                                 eigenVals[i2] - Dot(u1, m * u1) };
-            double absDelta0, invAbsDelta0, invLength,
-            x0DotX0 = Math.Abs(delta0[0]), cofIndex0 = 0;
-            absDelta0 = Math.Abs(delta0[1]);
-            if (absDelta0 > x0DotX0)
+            double absEntry0, invLength,
+            maxAbsEntry0 = Math.Abs(entries0[0]), cofIndex0 = 0;
+            absEntry0 = Math.Abs(entries0[1]);
+            if (absEntry0 > maxAbsEntry0)
             {
-                x0DotX0 = absDelta0;
+                maxAbsEntry0 = absEntry0;
             }
-            absDelta0 = Math.Abs(delta0[2]);
-            if (absDelta0 > x0DotX0)
+            absEntry0 = Math.Abs(entries0[2]);
+            if (absEntry0 > maxAbsEntry0)
             {
-                x0DotX0 = absDelta0;
+                maxAbsEntry0 = absEntry0;
                 cofIndex0 = 1;
             }
 
             // If every entry is below Epsilon the 2x2 block is zero, so any vector in the plane
             // works and a basis vector is used.
-            if (x0DotX0 >= double.Epsilon)
+            if (maxAbsEntry0 >= double.Epsilon)
             {
                 if (cofIndex0 == 0)
                 {
-                    invLength = InvSqrt(delta0[0] * delta0[0] + delta0[1] * delta0[1]);
-                    delta0[0] *= invLength;
-                    delta0[1] *= invLength;
-                    res[i2] = u0 * delta0[1] + u1 * delta0[0];
+                    invLength = InvSqrt(entries0[0] * entries0[0] + entries0[1] * entries0[1]);
+                    entries0[0] *= invLength;
+                    entries0[1] *= invLength;
+                    res[i2] = u0 * entries0[1] + u1 * entries0[0];
                 }
                 else
                 {
-                    invLength = InvSqrt(delta0[2] * delta0[2] + delta0[1] * delta0[1]);
-                    delta0[2] *= invLength;
-                    delta0[1] *= invLength;
-                    res[i2] = u0 * delta0[2] + u1 * delta0[1];
+                    invLength = InvSqrt(entries0[2] * entries0[2] + entries0[1] * entries0[1]);
+                    entries0[2] *= invLength;
+                    entries0[1] *= invLength;
+                    res[i2] = u0 * entries0[2] + u1 * entries0[1];
                 }
             }
             else
@@ -238,39 +238,39 @@ namespace Talvovik.Common.Geometry
             }
 
             Point3D u3 = Cross(u2, res[i2]);
-            delta = m * u2;
-            double[] delta1 = { eigenVals[i0] - Dot(u2, delta),
-                              Dot(u3, delta),
+            mTimesU = m * u2;
+            double[] entries1 = { eigenVals[i0] - Dot(u2, mTimesU),
+                              Dot(u3, mTimesU),
                               eigenVals[i0] - Dot(u3, m * u3) };
-            double x1DotX1 = Math.Abs(delta1[0]), cofIndex1 = 0;
-            double absDelta;
-            absDelta = Math.Abs(delta1[1]);
-            if (absDelta > x1DotX1)
+            double maxAbsEntry1 = Math.Abs(entries1[0]), cofIndex1 = 0;
+            double absEntry1;
+            absEntry1 = Math.Abs(entries1[1]);
+            if (absEntry1 > maxAbsEntry1)
             {
-                x1DotX1 = absDelta;
+                maxAbsEntry1 = absEntry1;
             }
-            absDelta = Math.Abs(delta1[2]);
-            if (absDelta > x1DotX1)
+            absEntry1 = Math.Abs(entries1[2]);
+            if (absEntry1 > maxAbsEntry1)
             {
-                x1DotX1 = absDelta;
+                maxAbsEntry1 = absEntry1;
                 cofIndex1 = 1;
             }
 
-            if (x1DotX1 >= double.Epsilon)
+            if (maxAbsEntry1 >= double.Epsilon)
             {
                 if (cofIndex1 == 0)
                 {
-                    invLength = InvSqrt(delta1[0] * delta1[0] + delta1[1] * delta1[1]);
-                    delta1[0] *= invLength;
-                    delta1[1] *= invLength;
-                    res[i0] = u2 * delta1[1] + u3 * delta1[0];
+                    invLength = InvSqrt(entries1[0] * entries1[0] + entries1[1] * entries1[1]);
+                    entries1[0] *= invLength;
+                    entries1[1] *= invLength;
+                    res[i0] = u2 * entries1[1] + u3 * entries1[0];
                 }
                 else
                 {
-                    invLength = InvSqrt(delta1[2] * delta1[2] + delta1[1] * delta1[1]);
-                    delta1[2] *= invLength;
-                    delta1[1] *= invLength;
-                    res[i0] = u2 * delta1[2] + u3 * delta1[1];
+                    invLength = InvSqrt(entries1[2] * entries1[2] + entries1[1] * entries1[1]);
+                    entries1[2] *= invLength;
+                    entries1[1] *= invLength;
+                    res[i0] = u2 * entries1[2] + u3 * entries1[1];
                 }
             }
             else
@@ -315,15 +315,15 @@ namespace Talvovik.Common.Geometry
             Point3D[] res = new Point3D[3]{new Point3D(1.0, 0.0, 0.0), new Point3D(0.0, 1.0, 0.0), new Point3D(0.0, 0.0, 1.0)};
             
             double maxAbsElement = m.GetMaxEntry();
-            var normalizedObject = m.Clone(1.0/maxAbsElement);
+            var normalizedMatrix = m.Clone(1.0/maxAbsElement);
 
-            eigenVals = ComputeRoots(normalizedObject);
+            eigenVals = ComputeRoots(normalizedMatrix);
 
             double[] maxEntry = { 0, 0, 0 };
             Point3D[] maxRow = new Point3D[3];
             for (int i = 0; i < 3; i++)
             {
-                Matrix3x3 rowReducedMat = normalizedObject.Clone();
+                Matrix3x3 rowReducedMat = normalizedMatrix.Clone();
                 rowReducedMat[0, 0] -= eigenVals[i];
                 rowReducedMat[1, 1] -= eigenVals[i];
                 rowReducedMat[2, 2] -= eigenVals[i];
@@ -352,7 +352,7 @@ namespace Talvovik.Common.Geometry
             // is normalised before use as u2.
             maxRow[maxIdx] = NormalizeVector(maxRow[maxIdx]);
 
-            res = ComputeVectors(normalizedObject, eigenVals, maxRow[maxIdx], (int)Math.Round(s_rowIdx[maxIdx].X), 
+            res = ComputeVectors(normalizedMatrix, eigenVals, maxRow[maxIdx], (int)Math.Round(s_rowIdx[maxIdx].X), 
                 (int)Math.Round(s_rowIdx[maxIdx].Y), (int)Math.Round(s_rowIdx[maxIdx].Z));
             for (int j = 0; j < 3; j++)
             {

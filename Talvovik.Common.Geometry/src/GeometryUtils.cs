@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Talvovik.Common.Geometry;
 
 namespace Talvovik.Common.Geometry
 {
@@ -30,18 +29,18 @@ namespace Talvovik.Common.Geometry
                 return GetCapsule(baseRect);
             float diameter = radius * 2.0F;
             SizeF sizeF = new SizeF(diameter, diameter);
-            RectangleF rectangF1 = new RectangleF(baseRect.Location, sizeF);
+            RectangleF corner = new RectangleF(baseRect.Location, sizeF);
             GraphicsPath path = new GraphicsPath();
 
             // Corners are added clockwise from the top-left. Each AddArc links to the previous one
             // with a straight edge.
-            path.AddArc(rectangF1, 180, 90);
-            rectangF1.X = baseRect.Right - diameter;
-            path.AddArc(rectangF1, 270, 90);
-            rectangF1.Y = baseRect.Bottom - diameter;
-            path.AddArc(rectangF1, 0, 90);
-            rectangF1.X = baseRect.Left;
-            path.AddArc(rectangF1, 90, 90);
+            path.AddArc(corner, 180, 90);
+            corner.X = baseRect.Right - diameter;
+            path.AddArc(corner, 270, 90);
+            corner.Y = baseRect.Bottom - diameter;
+            path.AddArc(corner, 0, 90);
+            corner.X = baseRect.Left;
+            path.AddArc(corner, 90, 90);
             path.CloseFigure();
             return path;
         }
@@ -97,16 +96,14 @@ namespace Talvovik.Common.Geometry
         /// </summary>
         public static bool IsInfinity(float val)
         {
-            // float.IsInfinity already covers both signs of infinity, so the extra checks add
-            // nothing.
-            return (float.IsInfinity(val) || float.IsNaN(val)|| float.IsNegativeInfinity(val) || float.IsPositiveInfinity(val));
+            return float.IsInfinity(val) || float.IsNaN(val);
         }
         /// <summary>
         /// returns true if value is infinity or NaN
         /// </summary>
         public static bool IsInfinity(double val)
         {
-            return (double.IsInfinity(val) || double.IsNaN(val) || double.IsNegativeInfinity(val) || double.IsPositiveInfinity(val));
+            return double.IsInfinity(val) || double.IsNaN(val);
         }
 
 
@@ -131,13 +128,13 @@ namespace Talvovik.Common.Geometry
         public static double[,] MultiplyMatrix(double[,] m1, double[,] m2)
         {
             // Computes m2 * m1, with m2 on the left.
-            int bRows = m2.GetLength(0);
-            int bCols = m1.GetLength(1);
-            double[,] res = new double[bRows, bCols];
+            int rows = m2.GetLength(0);
+            int cols = m1.GetLength(1);
+            double[,] res = new double[rows, cols];
 
-            for (int i = 0; i < bRows; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < bCols; j++)
+                for (int j = 0; j < cols; j++)
                 {
                     res[i, j] = 0;
 
@@ -297,9 +294,8 @@ namespace Talvovik.Common.Geometry
 
         public static bool IsFloatRectanglesEqual(RectangleF a, RectangleF b)
         {
-            bool res = IsFloatsEqual(a.Left, b.Left) && IsFloatsEqual(a.Right, b.Right) &&
+            return IsFloatsEqual(a.Left, b.Left) && IsFloatsEqual(a.Right, b.Right) &&
                    IsFloatsEqual(a.Top, b.Top) && IsFloatsEqual(a.Bottom, b.Bottom);
-            return res;
         }
 
         public static double Square(double x)
@@ -419,11 +415,11 @@ namespace Talvovik.Common.Geometry
             // y = A x^2 + B x + C
             // y1 = A x1^2 + B x1
 
-            double tmpVal = VectN1.Y / VectN1.X;
-            double dtmpVal = VectN2.Y - tmpVal * VectN2.X;
-            double tmp = VectN2.X * (VectN2.X - VectN1.X);
-            double A = dtmpVal / tmp;
-            double B = tmpVal - A * VectN1.X;
+            double slope1 = VectN1.Y / VectN1.X;
+            double numeratorA = VectN2.Y - slope1 * VectN2.X;
+            double denominatorA = VectN2.X * (VectN2.X - VectN1.X);
+            double A = numeratorA / denominatorA;
+            double B = slope1 - A * VectN1.X;
             double x0 = -B / (2 * A);
             double y0 = A * x0 * x0 + B * x0;
 
@@ -451,17 +447,17 @@ namespace Talvovik.Common.Geometry
         public static double CalcAvgStd(double sum, double sum2, int count, out double std)
         {
             // The sample variance with n-1 in the denominator. count = 1 divides by zero.
-            double dispersion = (double)(sum2 - sum * sum / (double)count) / (double)(count - 1);
+            double dispersion = (sum2 - sum * sum / count) / (count - 1);
             std = Math.Sqrt(dispersion);
 
-            return sum / (double)count;
+            return sum / count;
         }
 
         public static void CalcSums(Point3D[] points, ref double sum, ref double sum2, int halfPointsNum, double[] distances)
         {
             for (int i = 0; i < points.Length; i++)
             {
-                double distance = GeometryUtils.CalcAverage(points, i, halfPointsNum);
+                double distance = CalcAverage(points, i, halfPointsNum);
                 sum += distance;
                 sum2 += distance * distance;
 
@@ -491,7 +487,7 @@ namespace Talvovik.Common.Geometry
             }
             // Divides by count-1 because the point's zero distance to itself is among the terms. A
             // window of one point divides by zero.
-            averageOfDist /= ((double)count - 1.0);
+            averageOfDist /= count - 1.0;
             return averageOfDist;
         }
 

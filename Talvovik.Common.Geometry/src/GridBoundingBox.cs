@@ -17,12 +17,12 @@ namespace Talvovik.Common.Geometry
                 List<List<BoundingBox>> boxes = new List<List<BoundingBox>>();
                 foreach (List<BoundingBox> pointBoxes in m_gridBoxes)
                 {
-                    List<BoundingBox> clonnedRecs = new List<BoundingBox>();
+                    List<BoundingBox> clonnedBoxes = new List<BoundingBox>();
                     foreach (BoundingBox pointBox in pointBoxes)
                     {
-                        clonnedRecs.Add((BoundingBox) pointBox.Clone());
+                        clonnedBoxes.Add((BoundingBox) pointBox.Clone());
                     }
-                    boxes.Add(clonnedRecs);
+                    boxes.Add(clonnedBoxes);
                 }
 
                 return boxes;

@@ -66,23 +66,23 @@ namespace Talvovik.Common.Geometry
             return new Point3D(m_equation.GetX(y), y, 0);
         }
 
-        public virtual bool IsPointOnLine(Point3D pointF)
+        public virtual bool IsPointOnLine(Point3D point)
         {
             // Horizontal and vertical lines are tested on one coordinate only, with a 0.01
             // tolerance, since the slope form cannot describe a vertical line.
             if (isParallelToX)
             {
-                return GeometryUtils.IsFloatsEqual(m_p1.Y, pointF.Y, 0.01);
+                return GeometryUtils.IsFloatsEqual(m_p1.Y, point.Y, 0.01);
             }
             if (isParallelToY)
             {
-                return GeometryUtils.IsFloatsEqual(m_p1.X, pointF.X, 0.01);
+                return GeometryUtils.IsFloatsEqual(m_p1.X, point.X, 0.01);
             }
 
             // A point lies on the line when looking it up by X and by Y both give the same point
             // within 0.01.
-            var XPoint = GetPointForX(pointF.X);
-            var YPoint = GetPointForY(pointF.Y);
+            var XPoint = GetPointForX(point.X);
+            var YPoint = GetPointForY(point.Y);
 
             if (!XPoint.HasValue || !YPoint.HasValue)
             {

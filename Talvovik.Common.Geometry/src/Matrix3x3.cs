@@ -84,10 +84,10 @@ namespace Talvovik.Common.Geometry
         /// <summary>
         /// Row index 0 to 2.
         /// </summary>
-        public Point3D GetRow(int maxRowIndex)
+        public Point3D GetRow(int rowIndex)
         {
-            int maxIndex = maxRowIndex * 3;
-            return new Point3D(m_array[maxIndex], m_array[maxIndex + 1], m_array[maxIndex + 2]);
+            int startIndex = rowIndex * 3;
+            return new Point3D(m_array[startIndex], m_array[startIndex + 1], m_array[startIndex + 2]);
         }
 
         public static Point3D operator *(Matrix3x3 m, Point3D p)

@@ -120,9 +120,9 @@ namespace Talvovik.Common.Geometry
             // The value is clamped to 0 before the int cast truncates it, so the cast acts as a
             // floor. For example, Min.X 0, resolution 0.5 and x 1.2 give 2.4, so column 2; a point
             // exactly on Max falls into the last cell.
-            int xx = (int)Math.Min(m_xLastIdx, Math.Max(0, (x - m_box.Min.X) / m_xResolution));
-            int yy = (int)Math.Min(m_yLastIdx, Math.Max(0, (y - m_box.Min.Y) / m_yResolution));
-            return new Point(xx, yy);
+            int xIdx = (int)Math.Min(m_xLastIdx, Math.Max(0, (x - m_box.Min.X) / m_xResolution));
+            int yIdx = (int)Math.Min(m_yLastIdx, Math.Max(0, (y - m_box.Min.Y) / m_yResolution));
+            return new Point(xIdx, yIdx);
         }
 
         public void Dispose()

@@ -48,8 +48,7 @@ namespace Talvovik.Common.Geometry
                 // m is the power of term i. With 3 coefficients, i=0 gives m=2. A single
                 // coefficient gives an empty derivative, whose GetPoint returns (0,0).
                 float m = Coeff.Length - (i + 1);
-                PointF p = new PointF(Coeff[i].X * m, Coeff[i].Y * m);
-                derivativeCoeff[i] = p;
+                derivativeCoeff[i] = new PointF(Coeff[i].X * m, Coeff[i].Y * m);
             }
 
             return new PolynomialXY(derivativeCoeff);
@@ -76,7 +75,7 @@ namespace Talvovik.Common.Geometry
         public static float CalcIntegralSimpsonRule(FuncDelegate f, int n, float a, float b)
         {
             //where n is the number of total intervals (subdivisions) of the integration period
-            float h = (float)Math.Abs(b - a) / n;
+            float h = Math.Abs(b - a) / n;
 
             float sum = f(a);   // area calculations by simpson's 1/3 rule
 

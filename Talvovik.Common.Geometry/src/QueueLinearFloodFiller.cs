@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Resources;
 
 namespace Talvovik.Common.Geometry
 {
@@ -181,25 +180,23 @@ namespace Talvovik.Common.Geometry
             {
                 var range = ranges.Dequeue();
 
-                // The names are swapped: upY indexes row Y+1 and downY indexes row Y-1. Each is
-                // paired with the matching pixel variable in the checks below.
-                int upY = m_bitmapWidth * (range.Y + 1) + range.StartX; // Start of line below
-                int downY = m_bitmapWidth * (range.Y - 1) + range.StartX; // Start of line above
-                var upPixel = range.Y - 1; // Pixel above
-                var downPixel = range.Y + 1; // Pixel below
+                int downIndex = m_bitmapWidth * (range.Y + 1) + range.StartX; // Start of line below
+                int upIndex = m_bitmapWidth * (range.Y - 1) + range.StartX; // Start of line above
+                var upY = range.Y - 1; // Row above
+                var downY = range.Y + 1; // Row below
 
                 for (var i = range.StartX; i <= range.EndX; i++)
                 {
                     // Start fill upwards if we're not on the top row and the pixel above this one is within the tolerance
-                    if (range.Y > 0 && !pixelsChecked[downY] && CheckPixel(ref i, ref upPixel))
-                        LinearFill(ref i, ref upPixel);
+                    if (range.Y > 0 && !pixelsChecked[upIndex] && CheckPixel(ref i, ref upY))
+                        LinearFill(ref i, ref upY);
 
                     // Start fill downwards if we're not on the bottom row and the pixel below this one is within the tolerance
-                    if (range.Y < (m_bitmapHeight - 1) && !pixelsChecked[upY] && CheckPixel(ref i, ref downPixel))
-                        LinearFill(ref i, ref downPixel);
+                    if (range.Y < (m_bitmapHeight - 1) && !pixelsChecked[downIndex] && CheckPixel(ref i, ref downY))
+                        LinearFill(ref i, ref downY);
 
-                    upY++;
-                    downY++;
+                    downIndex++;
+                    upIndex++;
                 }
             }
         }

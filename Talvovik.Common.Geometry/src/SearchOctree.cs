@@ -101,9 +101,9 @@ namespace Talvovik.Common.Geometry
                         int idx = x * 4 + y * 2 + z;
                         if (m_children[idx] == null)
                         {
-                            var bb1 = new Point3D(m_box.Min.X + x * boxSize.X, m_box.Min.Y + y * boxSize.Y, m_box.Min.Z + z * boxSize.Z);
-                            var bb2 = bb1 + boxSize;
-                            m_children[idx] = new SearchOctree<T>(new BoundingBox(bb1, bb2), m_maxLeafCapacity);
+                            var childMin = new Point3D(m_box.Min.X + x * boxSize.X, m_box.Min.Y + y * boxSize.Y, m_box.Min.Z + z * boxSize.Z);
+                            var childMax = childMin + boxSize;
+                            m_children[idx] = new SearchOctree<T>(new BoundingBox(childMin, childMax), m_maxLeafCapacity);
                         }
                     }
                 }

@@ -38,7 +38,7 @@ namespace Talvovik.Common.Geometry
         }
 
         /// <summary>
-        /// Same extent checks as GetPointForY, applied in the opposite order.
+        /// Same extent checks as GetPointForX, applied in the opposite order.
         /// </summary>
         public override Point3D? GetPointForY(double y)
         {
@@ -62,20 +62,20 @@ namespace Talvovik.Common.Geometry
         /// The base test already limits sloped segments through the overridden lookups; horizontal
         /// and vertical ones need an explicit extent check on their free axis.
         /// </summary>
-        public override bool IsPointOnLine(Point3D pointF)
+        public override bool IsPointOnLine(Point3D point)
         {
-            bool isPointOnLine = base.IsPointOnLine(pointF);
+            bool isPointOnLine = base.IsPointOnLine(point);
             if (isPointOnLine && isParallelToX)
             {
                 // Each half is vacuously true when the endpoints are not in that order, so exactly
                 // one direction test applies; endpoints are included.
-                isPointOnLine &= ((!(P1.X < P2.X) || (!(P1.X > pointF.X) && !(P2.X < pointF.X))) &&
-                                 (!(P1.X > P2.X) || (!(P1.X < pointF.X) && !(P2.X > pointF.X))));
+                isPointOnLine &= ((!(P1.X < P2.X) || (!(P1.X > point.X) && !(P2.X < point.X))) &&
+                                 (!(P1.X > P2.X) || (!(P1.X < point.X) && !(P2.X > point.X))));
             }
             else if (isPointOnLine && isParallelToY)
             {
-                isPointOnLine &= ((!(P1.Y < P2.Y) || (!(P1.Y > pointF.Y) && !(P2.Y < pointF.Y))) &&
-                                 (!(P1.Y > P2.Y) || (!(P1.Y < pointF.Y) && !(P2.Y > pointF.Y))));
+                isPointOnLine &= ((!(P1.Y < P2.Y) || (!(P1.Y > point.Y) && !(P2.Y < point.Y))) &&
+                                 (!(P1.Y > P2.Y) || (!(P1.Y < point.Y) && !(P2.Y > point.Y))));
             }
 
             return isPointOnLine;

@@ -27,24 +27,24 @@ namespace Talvovik.Common.Geometry
                     using (Region matched = polygon.Clone())
                     {
                         matched.Intersect(vLine);
-                        float gridsInLine = (float)Math.Ceiling((float)(bounds.Height / lineWidth));
+                        float gridsInLine = (float)Math.Ceiling(bounds.Height / lineWidth);
                         RectangleF last = new RectangleF();
                         for (int i = 0; i < gridsInLine; i++)
                         {
-                            RectangleF region;
+                            RectangleF cell;
                             // Even columns run top to bottom and odd columns bottom to top, so
                             // each column starts where the previous one ended.
                             if (l % 2 == 0)
-                                region = new RectangleF(bounds.Left + l * lineWidth, bounds.Top + i * lineWidth, lineWidth, lineWidth);
+                                cell = new RectangleF(bounds.Left + l * lineWidth, bounds.Top + i * lineWidth, lineWidth, lineWidth);
                             else
-                                region = new RectangleF(bounds.Left + l * lineWidth, bounds.Bottom - (i + 1) * lineWidth, lineWidth, lineWidth);
+                                cell = new RectangleF(bounds.Left + l * lineWidth, bounds.Bottom - (i + 1) * lineWidth, lineWidth, lineWidth);
                             // gridList receives every cell, including cells outside the polygon.
                             if (gridList != null)
-                                gridList.Add(region);
-                            using (Region infrs = matched.Clone())
+                                gridList.Add(cell);
+                            using (Region cellPart = matched.Clone())
                             {
-                                infrs.Intersect(region);
-                                RectangleF updateRegion = infrs.GetBounds(g);
+                                cellPart.Intersect(cell);
+                                RectangleF updateRegion = cellPart.GetBounds(g);
                                 RectangleF addRegion = new RectangleF();
                                 // Touching pieces whose closest top or bottom edges lie nearer
                                 // than lineWidth / minDistanceFactor are merged into one segment.
@@ -167,11 +167,11 @@ namespace Talvovik.Common.Geometry
                 if (grad > 1)
                 {
                     //it's a shift
-                    double tanTeta = Math.Atan(grad);
+                    double teta = Math.Atan(grad);
                     // Atan gives the slope angle θ, and cos(π/2 − θ) = sin θ. For example, slope 1
                     // and line width 1 give 0.707, so splineWidth 2 needs ceil(2 / 0.707) = 3
                     // passes.
-                    double shiftLineWidth = lineWidth * Math.Cos((Math.PI / 2d) - tanTeta);
+                    double shiftLineWidth = lineWidth * Math.Cos((Math.PI / 2d) - teta);
                     float shifts = (float)Math.Ceiling(splineWidth / shiftLineWidth);
                     distance += (float)(shifts * Math.Sqrt(Math.Abs(deltaXSqr) + Math.Abs(deltaYSqr)));
                     useSpline = false;
@@ -209,9 +209,9 @@ namespace Talvovik.Common.Geometry
                 CalculateLineScanSequence(r, lineWidth, sequence, null, minDistanceFactor);
             }
             //for each grid count intersects
-            foreach (List<RectangleF> rect in sequence)
+            foreach (List<RectangleF> line in sequence)
             {
-                foreach (RectangleF r in rect)
+                foreach (RectangleF r in line)
                 {
                     distance += r.Height;
                 }

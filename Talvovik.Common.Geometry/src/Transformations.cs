@@ -23,7 +23,7 @@ namespace Talvovik.Common.Geometry
         /// </summary>
         protected Point3D m_transform;
 
-        #region IXYZTransformation Members
+        #region IMirrorTransformation Members
 
         public float LensDistanceMax
         {
@@ -101,7 +101,7 @@ namespace Talvovik.Common.Geometry
         private Point3D m_shift;
         private Point3D m_transform;
 
-        #region IXYZInvTransformation Members
+        #region IMirrorInvTransformation Members
 
         public float LensDistanceMax
         {
