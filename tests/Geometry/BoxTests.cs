@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Geometry
 {
-    /// <summary>G1, G2, G4, G7: boxes and the cylinder.</summary>
+    /// <summary>Boxes and the cylinder.</summary>
     public class BoxTests
     {
         static Point3D P(double x, double y, double z)
@@ -177,7 +177,7 @@ namespace Talvovik.Tests.Geometry
             Assert.All(coarse, b => Assert.Equal(5, b.Max.Z));
             Assert.Equal(new RectangleF(50, 0, 50, 50), coarse[2].ProjectToXYPlane());
 
-            // an empty box among the boxes adds nothing (slip 38)
+            // an empty box among the boxes adds nothing
             var fromBoxes = new BoundingCylinderMultiRes(new[] { new BoundingBox(P(0, 0, 1), P(10, 10, 2)), new BoundingBox(), new BoundingBox(P(10, 0, 3), P(20, 10, 5)) });
             Assert.Equal(1, fromBoxes.Min.Z);
             Assert.Equal(5, fromBoxes.Max.Z);

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Geometry
 {
-    /// <summary>G13-G15, G17, G18, G20: lines, clipping, flood fill, angle ranges, transformations, screen points.</summary>
+    /// <summary>Lines, clipping, flood fill, angle ranges, transformations, screen points.</summary>
     public class LineTests
     {
         static Point3D P(double x, double y)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Geometry
 {
-    /// <summary>G3, G5, G6, G8, G9: splines, their regions and scan planning (GDI+ under Xvfb).</summary>
+    /// <summary>Splines, their regions and scan planning (GDI+ under Xvfb).</summary>
     public class SplineTests
     {
         static readonly PointF[] Straight = { new PointF(0, 0), new PointF(10, 0), new PointF(20, 0), new PointF(30, 0) };
