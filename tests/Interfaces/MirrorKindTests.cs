@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Interfaces
 {
-    /// <summary>I1: mirror kinds and numbers, STL request kinds, identity by ID.</summary>
+    /// <summary>Mirror kinds and numbers, STL request kinds, identity by ID.</summary>
     public class MirrorKindTests
     {
         [Fact]
