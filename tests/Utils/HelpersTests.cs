@@ -185,8 +185,8 @@ namespace Talvovik.Tests.Utils
         public void FileUtilsFindFoldersUpwardAndMakeUniqueTimeStampedFolders()
         {
             var fileSystem = new FileSystemServices();
-            var found = FileUtils.FindDirectoryUp(fileSystem, "003_TalvovikCommonUtils");
-            Assert.True(File.Exists(Path.Combine(found.FullName, "TalvovikCommonUtils.csproj")));
+            var found = FileUtils.FindDirectoryUp(fileSystem, "Talvovik.Common.Utils");
+            Assert.True(File.Exists(Path.Combine(found.FullName, "Talvovik.Common.Utils.csproj")));
             Directory.CreateDirectory(Path.Combine(m_dir, "a", "target"));
             Directory.CreateDirectory(Path.Combine(m_dir, "a", "b", "c"));
             var fromStart = FileUtils.FindDirectoryUp(fileSystem, new DirectoryInfo(Path.Combine(m_dir, "a", "b", "c")), "target");
