@@ -33,7 +33,7 @@ namespace Talvovik.Common.Utils
 
         protected virtual ActionState OnBeforeActionBlocked()
         {
-            return Talvovik.Common.Utils.ActionState.Blocked;
+            return ActionState.Blocked;
         }
         public virtual void Block()
         {

@@ -9,7 +9,7 @@ namespace Talvovik.Common.Utils
         List<IAction> m_actionsToRun;
         int m_finishedCount;
         /// <summary>
-        /// Starts false and is only reset to false, so the start handlers never run here.
+        /// True until the first Execute, which runs the start handlers once.
         /// </summary>
         bool m_firstRun;
 

@@ -127,7 +127,7 @@ namespace Talvovik.Common.Utils
         }
 
         /// <summary>
-        /// 'END' the action queue, including abortion of the scheduler, continueing of all the queued operation and wait. Do not ScanManagerMapext allow addition of operations.
+        /// 'END' the action queue, including abortion of the scheduler, continueing of all the queued operation and wait. Does not allow addition of operations.
         /// </summary>
         public void Finish()
         {
@@ -261,7 +261,7 @@ namespace Talvovik.Common.Utils
                             // the turn. If a whole pass ends with it still true, every manager was
                             // Blocked.
                             bool deadlock = (m_scansList.Count != 0);
-                            int num = 0;
+                            int turnsHandedOn = 0;
                             if (prevFirstBlockedActionManager != null)
                             {
                                 if (m_scansList.IndexOf(prevFirstBlockedActionManager) != -1)
@@ -270,9 +270,9 @@ namespace Talvovik.Common.Utils
                                 }
                                 prevFirstBlockedActionManager = null;
                             }
-                            // num counts turns that were handed on; the pass ends once every
-                            // manager has handed on its turn once, or when one keeps the turn.
-                            while (num < m_scansList.Count)
+                            // The pass ends once every manager has handed on its turn once, or
+                            // when one keeps the turn.
+                            while (turnsHandedOn < m_scansList.Count)
                             {
                                 // If the current manager was removed, scheduling starts again at
                                 // the head of the list.
@@ -368,15 +368,15 @@ namespace Talvovik.Common.Utils
                                 // signal goes on with that same manager.
                                 if (currActionManager.AllowOperationSwitch || innerException || (res == ActionState.FinishedAll) || (res == ActionState.Blocked))
                                 {
-                                    ++num;
+                                    ++turnsHandedOn;
                                     // set the next schadule manager
-                                    int num2 = m_scansList.IndexOf(currActionManager);
-                                    ++num2;
-                                    if (num2 >= m_scansList.Count)
+                                    int nextIndex = m_scansList.IndexOf(currActionManager);
+                                    ++nextIndex;
+                                    if (nextIndex >= m_scansList.Count)
                                     {
-                                        num2 = 0;
+                                        nextIndex = 0;
                                     }
-                                    currActionManager = m_scansList[num2];
+                                    currActionManager = m_scansList[nextIndex];
                                 }
                                 else
                                 {
@@ -466,8 +466,6 @@ namespace Talvovik.Common.Utils
                     var mngr = m_addQueue.Dequeue();
                     AddManagerInternal(mngr);
                 }
-                // Not needed after the loop has emptied the queue.
-                m_addQueue.Clear();
             }
         }
 

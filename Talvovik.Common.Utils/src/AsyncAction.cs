@@ -34,7 +34,7 @@ namespace Talvovik.Common.Utils
             if (e.Error != null)
                 FailureException = e.Error;
             else if (e.Cancelled)
-                FailureException = new Talvovik.Common.Utils.ExceptionBase(" Action was canceled by user");
+                FailureException = new ExceptionBase(" Action was canceled by user");
             else
                 FailureException = m_action.FailureException;
             if (!e.Cancelled)

@@ -34,7 +34,7 @@ namespace Talvovik.Common.Utils
             }
         }
         
-        protected override Talvovik.Common.Utils.ActionState ExecuteInternal()
+        protected override ActionState ExecuteInternal()
         {
             // The base start result is stored so IsRunning reflects it straight away.
             State = base.ExecuteInternal();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Talvovik.Common.Utils;
 
 namespace Talvovik.Common.Utils
 {

@@ -464,9 +464,9 @@ namespace Talvovik.Common.Utils
                 // Each coordinate is parsed as a float and then widened, so precision is limited
                 // to float even though Point3D stores doubles.
                 return new Point3D(
-                    (double)Single.Parse(stringlist[0], NumberFormatInfo.InvariantInfo),
-                    (double)Single.Parse(stringlist[1], NumberFormatInfo.InvariantInfo),
-                    (double)Single.Parse(stringlist[2], NumberFormatInfo.InvariantInfo));
+                    Single.Parse(stringlist[0], NumberFormatInfo.InvariantInfo),
+                    Single.Parse(stringlist[1], NumberFormatInfo.InvariantInfo),
+                    Single.Parse(stringlist[2], NumberFormatInfo.InvariantInfo));
             }
             catch (Exception ex)
             {
@@ -491,9 +491,9 @@ namespace Talvovik.Common.Utils
         {
             string[] stringlist = s.Split(',');
             return new Point3D(
-                (double)Single.Parse(stringlist[0], NumberFormatInfo.InvariantInfo),
-                (double)Single.Parse(stringlist[1], NumberFormatInfo.InvariantInfo),
-                (double)Single.Parse(stringlist[2], NumberFormatInfo.InvariantInfo));
+                Single.Parse(stringlist[0], NumberFormatInfo.InvariantInfo),
+                Single.Parse(stringlist[1], NumberFormatInfo.InvariantInfo),
+                Single.Parse(stringlist[2], NumberFormatInfo.InvariantInfo));
         }
 
         protected DateTime ReadDate(string section, string key)

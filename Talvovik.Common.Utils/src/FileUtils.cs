@@ -15,7 +15,7 @@ namespace Talvovik.Common.Utils
         /// </summary>
         public static DirectoryInfo FindDirectoryUp(IFileSystemServices fileSystemServices, DirectoryInfo startingDir, string dir)
         {
-            DirectoryInfo tmpDirInfo = GetParentDirectory(startingDir, fileSystemServices);
+            DirectoryInfo tmpDirInfo = GetStartingDirectory(startingDir, fileSystemServices);
 
             while (tmpDirInfo != null && fileSystemServices.Exists(tmpDirInfo))
             {
@@ -28,11 +28,11 @@ namespace Talvovik.Common.Utils
                 tmpDirInfo = tmpDirInfo.Parent;
             }
 
-            DirectoryInfo dirToFindStr = new DirectoryInfo(dir);
+            DirectoryInfo dirToFindInfo = new DirectoryInfo(dir);
 
             // As a last resort, the current directory is returned if its name matches the last
             // part of dir, compared case-insensitively.
-            if (dirToFindStr.Name.ToLower().Equals(fileSystemServices.GetCurrentDirectory().Name.ToLower()))
+            if (dirToFindInfo.Name.ToLower().Equals(fileSystemServices.GetCurrentDirectory().Name.ToLower()))
                 return fileSystemServices.GetCurrentDirectory();                                          
             
             return null;
@@ -46,7 +46,7 @@ namespace Talvovik.Common.Utils
         /// <summary>
         /// Falls back to the current directory when no application starting directory is known.
         /// </summary>
-        private static DirectoryInfo GetParentDirectory(DirectoryInfo appStartingDirectory, IFileSystemServices fileSystemServices)
+        private static DirectoryInfo GetStartingDirectory(DirectoryInfo appStartingDirectory, IFileSystemServices fileSystemServices)
         {
             DirectoryInfo result = null;
 

@@ -1,5 +1,3 @@
-using Talvovik.Common.Utils;
-
 namespace Talvovik.Common.Utils
 {
     public abstract class InitializableObjectBase : IInitializableObject

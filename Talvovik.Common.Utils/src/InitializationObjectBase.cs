@@ -1,5 +1,4 @@
 using System;
-using Talvovik.Common.Utils;
 
 namespace Talvovik.Common.Utils
 {
@@ -121,7 +120,6 @@ namespace Talvovik.Common.Utils
 
         protected virtual void CancelInternal()
         {
-            ;
         }
 
         public virtual void Restart()
@@ -180,12 +178,12 @@ namespace Talvovik.Common.Utils
         {
             // The extra state of the current object is ORed in only when nonzero; for forwarded
             // events the sender's extra state is used instead.
-            var stateAfterEvent = (TaskState) ((int) m_additionalTaskState == (int) TaskState.None ? (int) taskState : (int) taskState | (int) m_additionalTaskState);
+            var stateAfterEvent = m_additionalTaskState == TaskState.None ? taskState : taskState | m_additionalTaskState;
             //if this is not the same object, then do not use the additional task state of the current object.
             if (sender != this)
             {
                 var iObject = (IInitializationObject) sender;
-                stateAfterEvent = (TaskState) ((int) iObject.AdditionalTaskLastState == (int) TaskState.None ? (int) taskState : (int) taskState | (int) iObject.AdditionalTaskLastState);
+                stateAfterEvent = iObject.AdditionalTaskLastState == TaskState.None ? taskState : taskState | iObject.AdditionalTaskLastState;
             }
             return stateAfterEvent;
         }

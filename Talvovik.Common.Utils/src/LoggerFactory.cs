@@ -1,5 +1,4 @@
 using System.IO;
-using Talvovik.Common.Utils;
 
 namespace Talvovik.Common.Utils
 {
@@ -7,28 +6,28 @@ namespace Talvovik.Common.Utils
     {
         public static ILogger GetLogger(string path, string filename)
         {
-            return GetLogger(path,filename,Talvovik.Common.Utils.Logger.Severity.Debug);
+            return GetLogger(path,filename,Logger.Severity.Debug);
         }
         
         /// <summary>
         /// Any failure, such as an invalid path or a locked file, returns a DummyLogger, so logs
         /// can be lost without any error.
         /// </summary>
-        public static ILogger GetLogger(string path, string filename,Talvovik.Common.Utils.Logger.Severity severityLimit)
+        public static ILogger GetLogger(string path, string filename,Logger.Severity severityLimit)
         {
             try
             {
                 // Creates every missing folder in the path and does nothing if it already exists.
                 Directory.CreateDirectory(path);
-                var logger = new Talvovik.Common.Utils.Logger(severityLimit);
+                var logger = new Logger(severityLimit);
                 logger.Open(Path.Combine(path, filename));
-                logger.Log(Talvovik.Common.Utils.Logger.Severity.Info, "Opening Log File");
+                logger.Log(Logger.Severity.Info, "Opening Log File");
 
                 return logger;
             }
             catch 
             {
-                return new Talvovik.Common.Utils.DummyLogger();
+                return new DummyLogger();
             }
         }
     }

@@ -6,22 +6,22 @@ namespace Talvovik.Common.Utils
     public static class MotionTaskGroups
     {
         /// <summary>
-        /// The generalGROU P_ GROUP.
+        /// The general motion group.
         /// </summary>
         public const string GENERAL_GROUP = "Motion";
 
         /// <summary>
-        /// The gantryXMOTIO n_ GROUP.
+        /// The gantry X motion group.
         /// </summary>
         public const string XMOTION_GROUP = "XMotion";
 
         /// <summary>
-        /// The gantryYMOTIO n_ GROUP.
+        /// The gantry Y motion group.
         /// </summary>
         public const string YMOTION_GROUP = "YMotion";
 
         /// <summary>
-        /// The gantryXYMOTIO n_ GROUP.
+        /// The gantry XY motion group.
         /// </summary>
         public const string XYMOTION_GROUP = "XYMotion";
 

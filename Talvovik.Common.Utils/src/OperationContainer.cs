@@ -19,9 +19,9 @@ namespace Talvovik.Common.Utils
             // Stops at the first delegate that returns true, so later ones do not run. With an
             // empty list it returns false.
             bool rc = false;
-            foreach (OperationEntityDelegate<Arg> createFolderDelegate in this)
+            foreach (OperationEntityDelegate<Arg> operation in this)
             {
-                bool ret = createFolderDelegate(argument);
+                bool ret = operation(argument);
                 if (ret)
                 {
                     rc = ret;

@@ -1,5 +1,4 @@
 using System;
-using Talvovik.Common.Utils;
 
 namespace Talvovik.Common.Utils
 {

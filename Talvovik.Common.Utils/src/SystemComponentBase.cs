@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Talvovik.Common.Interfaces;
-using Talvovik.Common.Utils;
 
 namespace Talvovik.Common.Utils
 {
