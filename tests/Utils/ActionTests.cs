@@ -181,7 +181,7 @@ namespace Talvovik.Tests.Utils
         }
     }
 
-    /// <summary>U4-U6: actions, action managers with the scheduler, resource locks.</summary>
+    /// <summary>Actions, action managers with the scheduler, resource locks.</summary>
     public class ActionTests
     {
         static bool Wait(ManualResetEvent e)

@@ -91,7 +91,7 @@ namespace Talvovik.Tests.Utils
         }
     }
 
-    /// <summary>U10-U12, U14, U16, U19-U21: settings, arguments, processes, files, timing, OS, text, small helpers.</summary>
+    /// <summary>Settings, arguments, processes, files, timing, OS, text, small helpers.</summary>
     public class HelpersTests : InTempFolder
     {
         [Fact]

@@ -95,7 +95,7 @@ namespace Talvovik.Tests.Utils
         }
     }
 
-    /// <summary>U7-U9: initialization steps, progress and busy reporting, errors and exception handling.</summary>
+    /// <summary>Initialization steps, progress and busy reporting, errors and exception handling.</summary>
     public class InitializationTests
     {
         [Fact]

@@ -25,7 +25,7 @@ namespace Talvovik.Tests.Utils
         }
     }
 
-    /// <summary>U1-U3: loggers, the async logging pipeline and the queues under it.</summary>
+    /// <summary>Loggers, the async logging pipeline and the queues under it.</summary>
     public class LoggingTests
     {
         static string TempFile()

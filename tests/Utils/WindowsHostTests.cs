@@ -25,7 +25,7 @@ namespace Talvovik.Tests.Utils
         }
     }
 
-    /// <summary>U13-U18: the helpers that call the Windows host, here its stand-ins from stubs/.</summary>
+    /// <summary>The helpers that call the Windows host, here its stand-ins from stubs/.</summary>
     public class WindowsHostTests : InTempFolder
     {
         [Fact]
