@@ -1,10 +1,10 @@
 #!/usr/bin/env python3
-"""Stand-in serial device: plays one of the devices that 004_RS232CommuicationProviders talks to.
+"""Stand-in serial device: plays one of the devices that RS232CommuicationProviders talks to.
 
 Not the real firmware. It opens the far end of a socat pty pair and answers the protocols as the
-code in 004 speaks them (see DEVICE.md in the project's shared notes), computing each reply from
-the bytes it received and from its own state: positions it was sent, robot type, focal-plane
-offset, temperatures, serial numbers, firmware version.
+code in RS232CommuicationProviders speaks them (see DEVICE.md in the project's shared notes),
+computing each reply from the bytes it received and from its own state: positions it was sent,
+robot type, focal-plane offset, temperatures, serial numbers, firmware version.
 
     python3 stubs/device.py KIND PATH
 
