@@ -228,10 +228,10 @@ namespace RS232CommuicationProviders
       m_log = log;
       m_stagesLimits = new Dictionary<int, StageLimits>();
       m_xStageLimits = new StageLimits(0, STAGE_X_Full_Steps_In_MM, STAGE_X_MicroSteps, STAGE_X_LENGTH_MM);
-      // Axis keys 1 and 3 match AxisX and AxisY. Any other axis throws KeyNotFoundException.
-      m_stagesLimits.Add(1, m_xStageLimits);
+      // Any axis other than AxisX and AxisY throws KeyNotFoundException.
+      m_stagesLimits.Add(AtcaCommands.AxisX, m_xStageLimits);
       m_yStageLimits = new StageLimits(0, STAGE_Y_Full_Steps_In_MM, STAGE_Y_MicroSteps, STAGE_Y_LENGTH_MM);
-      m_stagesLimits.Add(3, m_yStageLimits);
+      m_stagesLimits.Add(AtcaCommands.AxisY, m_yStageLimits);
     }
 
     private void DataRecievedHandler(object sender, SerialDataReceivedEventArgs e)
@@ -273,7 +273,7 @@ namespace RS232CommuicationProviders
       FloatDataSerializer fds = new FloatDataSerializer(
         m_rs232CommunicationProvider.SendCommandAndTakeData("O", // first byte
         4, // number of bytes received
-        0x01,       // axis
+        AtcaCommands.AxisX,       // axis
         AtcaCommands.GET_FW_VERSION // command
         ), 
         1);
@@ -319,8 +319,8 @@ namespace RS232CommuicationProviders
       byteList.Add(axis);
       byteList.Add(AtcaCommands.LOOP_HOME_END_OP);
       // The upper limit is an int here, so 4 bytes are sent, followed by the ABS_POS flag.
-      byte[] newLowerLimit = BitConverter.GetBytes(m_stagesLimits[axis].UpperLimit);
-      byteList.AddRange(newLowerLimit);
+      byte[] upperLimitBytes = BitConverter.GetBytes(m_stagesLimits[axis].UpperLimit);
+      byteList.AddRange(upperLimitBytes);
       byteList.Add(AtcaCommands.ABS_POS);
       m_rs232CommunicationProvider.TryToSendCommand("O",
       byteList.ToArray());
@@ -337,8 +337,8 @@ namespace RS232CommuicationProviders
       uint position = axisLimits.ConvertMM2Steps(value);
       if (axisLimits.IsInLimits((int)position))
       {
-        byte[] newLowerLimit = BitConverter.GetBytes(position);
-        byteList.AddRange(newLowerLimit);
+        byte[] positionBytes = BitConverter.GetBytes(position);
+        byteList.AddRange(positionBytes);
         m_rs232CommunicationProvider.TryToSendCommand("O",
         byteList.ToArray());
       }

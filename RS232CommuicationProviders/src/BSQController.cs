@@ -89,7 +89,7 @@ namespace RS232CommuicationProviders
       FloatDataSerializer fds = new FloatDataSerializer(
         m_rs232CommunicationProvider.SendCommandAndTakeData("O", // first byte
         4, // number of bytes received
-        0x01,       // axis
+        BSQcommands.mainStage,       // axis
         AtcaCommands.GET_FW_VERSION    // command
         ), 1);
       fds.Serialize();
@@ -107,7 +107,7 @@ namespace RS232CommuicationProviders
       UShortArraySerializer uasr = new UShortArraySerializer(
         m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", // first byte
         6, // number of bytes received
-        0x01,       // axis
+        BSQcommands.mainStage,       // axis
         AtcaCommands.GET_FEATURES_OP    // command
         ), 0);
       uasr.Serialize();
@@ -124,7 +124,7 @@ namespace RS232CommuicationProviders
       uasr = new UShortArraySerializer(
         m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", // first byte
         6, // number of bytes received
-        0x02,       // axis
+        BSQcommands.ndFilter,       // axis
         AtcaCommands.GET_FEATURES_OP    // command
             ), 0);
       uasr.Serialize();

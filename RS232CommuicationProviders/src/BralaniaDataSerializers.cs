@@ -116,9 +116,8 @@ namespace RS232CommuicationProviders
 
         public void AddData(byte[] data, byte currentDataType)
         {
-            // This is only data.Length; a copy is stored so the caller can reuse its buffer.
-            var dataLength = (new byte[data.Length]).Length;
-            var dataCopy = new byte[dataLength];
+            // A copy is stored so the caller can reuse its buffer.
+            var dataCopy = new byte[data.Length];
             Array.Copy(data, dataCopy, data.Length);
             var checkSum = CheckSum(dataCopy, currentDataType);
             // The last byte must equal the byte sum, wrapping modulo 256, of the type byte and all
@@ -172,10 +171,10 @@ namespace RS232CommuicationProviders
         protected override void SerializeInternal(int dataStartPosition)
         {
             const byte sizeInBytes = 2;
-            var voltageInBytes = new Byte[sizeInBytes];
+            var valueInBytes = new Byte[sizeInBytes];
             // The pre-increment reads from offset 3, not 2.
-            Array.Copy(m_data[0], ++dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            m_result = BitConverter.ToUInt16(voltageInBytes, 0);
+            Array.Copy(m_data[0], ++dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            m_result = BitConverter.ToUInt16(valueInBytes, 0);
             PrepareResult();
         }
 
@@ -212,9 +211,9 @@ namespace RS232CommuicationProviders
         protected override void SerializeInternal(int dataStartPosition)
         {
             const byte sizeInBytes = 4;
-            var voltageInBytes = new Byte[sizeInBytes];
-            Array.Copy(m_data[0], dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            var result = BitConverter.ToUInt32(voltageInBytes, 0);
+            var valueInBytes = new Byte[sizeInBytes];
+            Array.Copy(m_data[0], dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            var result = BitConverter.ToUInt32(valueInBytes, 0);
             // The value is unsigned, so negative values cannot be represented; for example, raw
             // 5000 becomes 5.0.
             m_result = result *1f / FLOAT_SIGN_MFACTOR;
@@ -255,9 +254,9 @@ namespace RS232CommuicationProviders
         protected override void SerializeInternal(int dataStartPosition)
         {
             const byte sizeInBytes = 4;
-            var voltageInBytes = new Byte[sizeInBytes];
-            Array.Copy(m_data[0], dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            m_result = BitConverter.ToUInt32(voltageInBytes, 0);
+            var valueInBytes = new Byte[sizeInBytes];
+            Array.Copy(m_data[0], dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            m_result = BitConverter.ToUInt32(valueInBytes, 0);
             PrepareResult();
         }
 
@@ -301,12 +300,12 @@ namespace RS232CommuicationProviders
             foreach (var data in m_data)
             {
                 var i = 0;
-                var data1 = data.Value;
+                var packet = data.Value;
                 // Stops one byte short of the end, which leaves the trailing checksum byte
                 // unparsed.
-                while (i < data1.Length - 1)
+                while (i < packet.Length - 1)
                 {
-                    var dataPacket = new RawPointDataPacket(data1, ref i);
+                    var dataPacket = new RawPointDataPacket(packet, ref i);
                     m_result.Add(dataPacket);
                 }
             }
@@ -367,10 +366,10 @@ namespace RS232CommuicationProviders
                 // Each stored packet is parsed from offset 2, unlike the raw parser, which starts
                 // at 0.
                 int i = dataStartPosition;
-                var data1 = data.Value;
-                while (i < data1.Length-1)
+                var packet = data.Value;
+                while (i < packet.Length-1)
                 {
-                    var dataPacket = new LineDataPacket(data1, ref i);
+                    var dataPacket = new LineDataPacket(packet, ref i);
                     m_result.Add(dataPacket);
                 }
             }
@@ -398,9 +397,9 @@ namespace RS232CommuicationProviders
         {
             var strBldr = new StringBuilder();
             strBldr.AppendLine("Scan,Detector,Time Stamp,Voltage,Velocity(mm/sec),Direction");
-            foreach (var rawPointDataPacket in m_result)
+            foreach (var lineDataPacket in m_result)
             {
-                strBldr.Append(rawPointDataPacket.ToString());
+                strBldr.Append(lineDataPacket.ToString());
             }
             return strBldr.ToString();
         }
@@ -424,10 +423,10 @@ namespace RS232CommuicationProviders
         protected override void SerializeInternal(int dataStartPosition)
         {
             const byte sizeInBytes = 2;
-            var voltageInBytes = new Byte[sizeInBytes];
+            var valueInBytes = new Byte[sizeInBytes];
             // With position 4, the value comes from offsets 5 and 6.
-            Array.Copy(m_data[0], ++dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            m_result = BitConverter.ToUInt16(voltageInBytes, 0);
+            Array.Copy(m_data[0], ++dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            m_result = BitConverter.ToUInt16(valueInBytes, 0);
             PrepareResult();
         }
 
@@ -508,10 +507,10 @@ namespace RS232CommuicationProviders
         protected override void SerializeInternal(int dataStartPosition)
         {
             const byte sizeInBytes = 4;
-            var voltageInBytes = new Byte[sizeInBytes];
+            var valueInBytes = new Byte[sizeInBytes];
             // Reads offsets 5 to 8 as a uint, then PrepareResult divides it by 100.
-            Array.Copy(m_data[0], ++dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            m_rawValue = BitConverter.ToUInt32(voltageInBytes, 0);
+            Array.Copy(m_data[0], ++dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            m_rawValue = BitConverter.ToUInt32(valueInBytes, 0);
             PrepareResult();
         }
 
@@ -575,16 +574,16 @@ namespace RS232CommuicationProviders
             const byte sizeInBytes = 2;
 
             m_result.Clear();
-            var voltageInBytes = new Byte[sizeInBytes];
+            var valueInBytes = new Byte[sizeInBytes];
             var src = m_data[0];
-            Array.Copy(src, dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            m_result.Add(BitConverter.ToUInt16(voltageInBytes, 0));
+            Array.Copy(src, dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            m_result.Add(BitConverter.ToUInt16(valueInBytes, 0));
             dataStartPosition += sizeInBytes;
-            Array.Copy(src, dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            m_result.Add(BitConverter.ToUInt16(voltageInBytes, 0));
+            Array.Copy(src, dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            m_result.Add(BitConverter.ToUInt16(valueInBytes, 0));
             dataStartPosition += sizeInBytes;
-            Array.Copy(src, dataStartPosition, voltageInBytes, 0, voltageInBytes.Length);
-            m_result.Add(BitConverter.ToUInt16(voltageInBytes, 0));
+            Array.Copy(src, dataStartPosition, valueInBytes, 0, valueInBytes.Length);
+            m_result.Add(BitConverter.ToUInt16(valueInBytes, 0));
             PrepareResult();
         }
 

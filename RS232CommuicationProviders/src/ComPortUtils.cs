@@ -13,9 +13,9 @@ namespace RS232CommuicationProviders
         /// </summary>
         public static List<string> PopulateComPorts()
         {
-            List<SPortInfo> ignorePortInfos = EnumSerialPorts.GetSerialPorts(true, true);
+            List<SPortInfo> serialPortInfos = EnumSerialPorts.GetSerialPorts(true, true);
             List<COMPortInfo> availableComPorts = COMPortInfo.GetCOMPortsInfo();
-            return GetPortNamesFromInfos(ignorePortInfos, availableComPorts);
+            return GetPortNamesFromInfos(serialPortInfos, availableComPorts);
         }
         /// <summary>
         /// The first list is added in full, even if it contains duplicates. Names from the second

@@ -418,7 +418,6 @@ namespace RS232CommuicationProviders
     /// </summary>
     public void SignalReadyForSerialization()
     {
-      m_thread = null;
       m_thread = new Thread(RunSerialization);
       m_thread.Start();
     }

@@ -84,7 +84,7 @@ namespace RS232CommuicationProviders
         {
             // Version reply of 4 data bytes; the float serializer reads them from offset 1 as a
             // uint and divides by 1000, so raw 1250 reads as "1.25".
-            var serializer = new FloatDataSerializer(m_rs232CommunicationProvider.SendCommandAndTakeData("O", 4, new byte[]{1, 254}), 1);
+            var serializer = new FloatDataSerializer(m_rs232CommunicationProvider.SendCommandAndTakeData("O", 4, new byte[]{AtcaCommands.AxisX, AtcaCommands.GET_FW_VERSION}), 1);
             serializer.Serialize();
             return serializer.GetSerializationString();
         }
@@ -95,7 +95,7 @@ namespace RS232CommuicationProviders
 
         public bool IsStopped()
         {
-            var serializer = new UShortDataSerializer(m_rs232CommunicationProvider.SendCommandAndTakeData("O", 2, new byte[]{1, 4}), 1);
+            var serializer = new UShortDataSerializer(m_rs232CommunicationProvider.SendCommandAndTakeData("O", 2, new byte[]{AtcaCommands.AxisX, AtcaCommands.GET_STATUS_OP}), 1);
             serializer.Serialize();
             // Non-zero status word means stopped.
             return serializer.GetData() != 0;
@@ -104,29 +104,29 @@ namespace RS232CommuicationProviders
         public void GoHome()
         {
             var cmd = new List<byte>();
-            cmd.Add((byte)1); // axis
-            cmd.Add((byte)0x14);
+            cmd.Add(AtcaCommands.AxisX); // axis
+            cmd.Add(AtcaCommands.HOME_OP);
             m_rs232CommunicationProvider.TryToSendCommand("O", cmd.ToArray());
         }
 
         public void LoopHomeEnd()
         {
             var cmd = new List<byte>();
-            cmd.Add((byte)1); // axis
-            cmd.Add((byte)0x15);
+            cmd.Add(AtcaCommands.AxisX); // axis
+            cmd.Add(AtcaCommands.LOOP_HOME_END_OP);
             // Sends the upper limit in steps as a 4-byte little-endian value, followed by the
             // direction byte.
             var lim = BitConverter.GetBytes(m_stageLimits.UpperLimit);
             cmd.AddRange(lim);
-            cmd.Add((byte)1); // dir. to 1
+            cmd.Add(1); // dir. to 1
             m_rs232CommunicationProvider.TryToSendCommand("O", cmd.ToArray());
         }
 
         public void SetPosition(double value)
         {
             var cmd = new List<byte>();
-            cmd.Add((byte)1); // axis
-            cmd.Add((byte)0x30);
+            cmd.Add(AtcaCommands.AxisX); // axis
+            cmd.Add(AtcaCommands.SET_POS_OP);
 
             var valueInSteps = m_stageLimits.ConvertMM2Steps(value);
             // The limit check runs on the converted step value before anything is sent; a position
@@ -145,7 +145,7 @@ namespace RS232CommuicationProviders
 
         public double GetPosition()
         {
-            var serializer = new Uint32DataSerializer(m_rs232CommunicationProvider.SendCommandAndTakeData("O", 4, new byte[]{1, 0x0d}), 1);
+            var serializer = new Uint32DataSerializer(m_rs232CommunicationProvider.SendCommandAndTakeData("O", 4, new byte[]{AtcaCommands.AxisX, AtcaCommands.GET_ABS_POS}), 1);
             serializer.Serialize();
             var dataInSteps = serializer.GetData();
             return m_stageLimits.ConvertSteps2MM(dataInSteps);

@@ -34,7 +34,7 @@ namespace RS232CommuicationProviders
         public override string ToString()
         {
             var strBldr = new StringBuilder();
-            strBldr.AppendLine($"{NumOfPoints}" + $",{PointIndex}" + $",{PointDataPacket.ToString()}" + $",{PointLineDirection}");
+            strBldr.AppendLine($"{NumOfPoints},{PointIndex},{PointDataPacket},{PointLineDirection}");
             return strBldr.ToString();
         }
     }
@@ -54,7 +54,6 @@ namespace RS232CommuicationProviders
         {
             var index = 0;
             m_dataPackets = new List<TimeStampDataPacket>();
-            m_dataPackets.Clear();
             var cpyData = new byte[2];
             Array.Copy(data, ++startingIndex, cpyData, 0, cpyData.Length);
             LineIndex = BitConverter.ToUInt16(cpyData, 0);
@@ -76,7 +75,7 @@ namespace RS232CommuicationProviders
             {
                 // One CSV row is written per detector, each repeating the line index and
                 // direction.
-                strBldr.AppendLine($"{LineIndex}" + $",{dataPacket.ToString()}" + $",{LineDirection}");
+                strBldr.AppendLine($"{LineIndex},{dataPacket},{LineDirection}");
                 
             }
             return strBldr.ToString();
@@ -106,7 +105,7 @@ namespace RS232CommuicationProviders
 
         public override string ToString()
         {
-            return $"{DetectorIndex}" + $",{TimeStamp}" + $",{Voltage}" + $",{Velocity}";
+            return $"{DetectorIndex},{TimeStamp},{Voltage},{Velocity}";
         }
     }
 
@@ -130,7 +129,7 @@ namespace RS232CommuicationProviders
 
         public override string ToString()
         {
-            return $"{TimeStamp}" + $",{Voltage}";
+            return $"{TimeStamp},{Voltage}";
         }
     }
 }

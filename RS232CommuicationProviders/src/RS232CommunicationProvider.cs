@@ -346,7 +346,7 @@ namespace RS232CommuicationProviders
 
 
                 // This pause gives the device time to start replying before the read.
-                System.Threading.Thread.Sleep(MESSAGES_TIMEOUT);
+                Thread.Sleep(MESSAGES_TIMEOUT);
                 string responseBuffer = "";
                 try
                 {
@@ -396,7 +396,7 @@ namespace RS232CommuicationProviders
                     {
                         TryToSendCommandAndSync(command);
 
-                        System.Threading.Thread.Sleep(MESSAGES_TIMEOUT);
+                        Thread.Sleep(MESSAGES_TIMEOUT);
 
                         // A single Read into 20 bytes is assumed to return the whole reply. Byte 1
                         // is treated as the data length, and the checksum byte sits at that index.
@@ -414,8 +414,7 @@ namespace RS232CommuicationProviders
                             break;
                         }
 
-                        // Equivalent to the last iteration, since RESEND_ATTEMPTS is 3.
-                        if (tryIndex >= 2)
+                        if (tryIndex >= RESEND_ATTEMPTS - 1)
                         {
                             throw new RS232CommunicationProviderException(string.Format("Bad check sum from the IBL2403 controller. Response should be '{0}' and not '{1}'.", actualChecksum, responseBuffer[actualDataBufferLength + 1]));
                         }
@@ -464,7 +463,7 @@ namespace RS232CommuicationProviders
                     {
                         TryToSendCommandAndSync(command);
 
-                        System.Threading.Thread.Sleep(MESSAGES_TIMEOUT);
+                        Thread.Sleep(MESSAGES_TIMEOUT);
 
                         m_com.Read(responseBuffer, 0, responseBuffer.Length);
                         actualDataBufferLength = responseBuffer[1];
@@ -478,7 +477,7 @@ namespace RS232CommuicationProviders
                             break;
                         }
 
-                        if (tryIndex >= 2)
+                        if (tryIndex >= RESEND_ATTEMPTS - 1)
                         {
                             throw new RS232CommunicationProviderException(string.Format("Bad check sum from the IBL2403 controller. Response should be '{0}' and not '{1}'.", actualChecksum, responseBuffer[actualDataBufferLength + 1]));
                         }
@@ -520,16 +519,16 @@ namespace RS232CommuicationProviders
             for (int attemptIndex = 0; attemptIndex < RESEND_ATTEMPTS; attemptIndex++)
             {
                 TryToSendCommand("O", command);
-                System.Threading.Thread.Sleep(MESSAGES_TIMEOUT);
+                Thread.Sleep(MESSAGES_TIMEOUT);
                 try
                 {
-                    var a = (char)ACK;
+                    var ack = (char)ACK;
                     // ReadTo returns the text received before the ACK. An empty string means a
                     // clean acknowledgement.
-                    string resp = m_com.ReadTo(a.ToString());
+                    string resp = m_com.ReadTo(ack.ToString());
 
                     if (resp == "?")
-                        throw new RS232CommunicationProviderException(string.Format("read ?"));
+                        throw new RS232CommunicationProviderException("read ?");
                 }
                 catch (Exception ex)
                 {
@@ -591,7 +590,7 @@ namespace RS232CommuicationProviders
                         {
                             isBufferSizeErr = true;
                             if (m_log != null)
-                                m_log.Log(Logger.Severity.Error, string.Format("read ???"));
+                                m_log.Log(Logger.Severity.Error, "read ???");
                         }
                         else if (respBuffer == "")
                         {
@@ -608,7 +607,7 @@ namespace RS232CommuicationProviders
                             {
 
 
-                                System.Threading.Thread.Sleep(MESSAGES_TIMEOUT);
+                                Thread.Sleep(MESSAGES_TIMEOUT);
                                 if (m_com.Read(responseBuffer, 0, responseBuffer.Length) > 0)
                                 {
                                     isReadOK = true;

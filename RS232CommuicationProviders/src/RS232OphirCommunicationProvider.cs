@@ -212,7 +212,7 @@ namespace RS232CommuicationProviders
                 catch (Exception)
                 {
                     if (m_log != null)
-                        m_log.Log(Logger.Severity.Info, string.Format("Bad or No response from the Ophir Device. "));
+                        m_log.Log(Logger.Severity.Info, "Bad or No response from the Ophir Device. ");
                     throw;
                 }
             }

@@ -23,9 +23,9 @@ namespace RS232CommuicationProviders
         /// <summary>
         /// Axis numbers used on the wire. Note that X is 3 and Z is 1.
         /// </summary>
-        public const Byte AxisX = (byte) 3;
-        public const Byte AxisY = (byte) 2;
-        public const Byte AxisZ = (byte) 1;
+        public const Byte AxisX = 3;
+        public const Byte AxisY = 2;
+        public const Byte AxisZ = 1;
 
         private StageLimitsD m_xStageLimits;
         private StageLimitsD m_yStageLimits;
@@ -94,7 +94,7 @@ namespace RS232CommuicationProviders
         {
             try
             {
-                var data = m_rs232CommunicationProvider.SendRecieve("O", 4, new byte[]{1, 254});
+                var data = m_rs232CommunicationProvider.SendRecieve("O", 4, new byte[]{1, AtcaCommands.GET_FW_VERSION});
                 var add = "";
                 // Bytes 5 to 8, when present, are appended in reverse order as hex after the
                 // version number, so the highest-addressed byte prints first.
@@ -121,7 +121,7 @@ namespace RS232CommuicationProviders
             try
             {
                 const int respLength = 2;
-                var data = m_rs232CommunicationProvider.SendRecieve("O", respLength, new byte[]{1, 5});
+                var data = m_rs232CommunicationProvider.SendRecieve("O", respLength, new byte[]{1, AtcaCommands.GET_TYPE_OP});
                 var serializer = new UShortDataSerializer(data, 1);
                 serializer.Serialize();
                 // The raw word is cast without a range check, so an unknown code gives an
@@ -141,7 +141,7 @@ namespace RS232CommuicationProviders
             var cmd = new List<byte>();
             // Axis 0 addresses the controller itself; the type follows as a 4-byte int.
             cmd.Add(0x00);
-            cmd.Add(0x09); // set type
+            cmd.Add(AtcaCommands.SET_TYPE_OP);
             var lim = BitConverter.GetBytes((int) rt);
             cmd.AddRange(lim);
             try
@@ -163,7 +163,7 @@ namespace RS232CommuicationProviders
         public void GetFeatures(StageFeatures[] sfa)
         {
             StageFeatures sf;
-            var serializer = new UShortArraySerializer(m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", 6, new byte[]{1, 6}), 0);
+            var serializer = new UShortArraySerializer(m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", 6, new byte[]{1, AtcaCommands.GET_FEATURES_OP}), 0);
             serializer.Serialize();
             var feat = serializer.GetData();
             sf.lengthMM = feat[0];
@@ -175,7 +175,7 @@ namespace RS232CommuicationProviders
             // length.
             m_xStageLimits.Reset(0, sf.fullStepsInMM, sf.microSteps, sf.lengthMM);
 
-            serializer = new UShortArraySerializer(m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", 6, new byte[]{3, 6}), 0);
+            serializer = new UShortArraySerializer(m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", 6, new byte[]{3, AtcaCommands.GET_FEATURES_OP}), 0);
             serializer.Serialize();
             feat = serializer.GetData();
             sf.lengthMM = feat[0];
@@ -185,7 +185,7 @@ namespace RS232CommuicationProviders
 
             m_yStageLimits.Reset(0, sf.fullStepsInMM, sf.microSteps, sf.lengthMM);
 
-            serializer = new UShortArraySerializer(m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", 6, new byte[]{2, 6}), 0);
+            serializer = new UShortArraySerializer(m_rs232CommunicationProvider.SendCommandAndTakeDataNoBug("O", 6, new byte[]{2, AtcaCommands.GET_FEATURES_OP}), 0);
             serializer.Serialize();
             feat = serializer.GetData();
             sf.lengthMM = feat[0];
@@ -206,7 +206,7 @@ namespace RS232CommuicationProviders
             try
             {
                 const int respLength = 2;
-                var data = m_rs232CommunicationProvider.SendRecieve("O", respLength, new byte[]{axis, 4});
+                var data = m_rs232CommunicationProvider.SendRecieve("O", respLength, new byte[]{axis, AtcaCommands.GET_STATUS_OP});
                 var serializer = new UShortDataSerializer(data, 1);
                 serializer.Serialize();
                 return serializer.GetData() != 0;
@@ -224,7 +224,7 @@ namespace RS232CommuicationProviders
         {
             var cmd = new List<byte>();
             cmd.Add(axis);
-            cmd.Add(0x14);
+            cmd.Add(AtcaCommands.HOME_OP);
             try
             {
                 m_rs232CommunicationProvider.SendRecieve("O", 0, cmd.ToArray());
@@ -240,7 +240,7 @@ namespace RS232CommuicationProviders
             var cmd = new List<byte>();
             // Axis 0 is broadcast to all axes.
             cmd.Add(00); // all
-            cmd.Add(0x07);
+            cmd.Add(AtcaCommands.STOP_ALL_OP);
             try
             {
                 m_rs232CommunicationProvider.SendRecieve("O", 0, cmd.ToArray());
@@ -255,7 +255,7 @@ namespace RS232CommuicationProviders
         {
             var cmd = new List<byte>();
             cmd.Add(axis); // axis
-            cmd.Add(0x15);
+            cmd.Add(AtcaCommands.LOOP_HOME_END_OP);
             // Throws KeyNotFoundException for an axis other than 1, 2 or 3 before anything is
             // sent.
             var lim = BitConverter.GetBytes(m_stagesLimits[axis].UpperLimit);
@@ -275,10 +275,10 @@ namespace RS232CommuicationProviders
         {
             var cmd = new List<byte>();
             cmd.Add(axis);
-            cmd.Add(0x30);
-            var stageType = m_stagesLimits[axis];
-            var valueInSteps = stageType.ConvertMM2Steps(value);
-            if (stageType.IsInLimits((int) valueInSteps))
+            cmd.Add(AtcaCommands.SET_POS_OP);
+            var axisLimits = m_stagesLimits[axis];
+            var valueInSteps = axisLimits.ConvertMM2Steps(value);
+            if (axisLimits.IsInLimits((int) valueInSteps))
             {
                 try
                 {
@@ -296,7 +296,7 @@ namespace RS232CommuicationProviders
             {
                 // Out-of-range positions throw, while communication errors are only logged, so
                 // callers can tell the two apart.
-                throw new AtcaMotionControllerException($"Position: {valueInSteps} is out of limits. Lower Limit: {stageType.LowerLimit}, Upper Limit: {stageType.UpperLimit}");
+                throw new AtcaMotionControllerException($"Position: {valueInSteps} is out of limits. Lower Limit: {axisLimits.LowerLimit}, Upper Limit: {axisLimits.UpperLimit}");
             }
         }
 
@@ -305,7 +305,7 @@ namespace RS232CommuicationProviders
             try
             {
                 const int respLength = 4;
-                var data =  m_rs232CommunicationProvider.SendRecieve("O", respLength, new byte[]{axis, 0x0d});
+                var data =  m_rs232CommunicationProvider.SendRecieve("O", respLength, new byte[]{axis, AtcaCommands.GET_ABS_POS});
                 var serializer = new Uint32DataSerializer(data, 1);
                 serializer.Serialize();
                 var dataInSteps = serializer.GetData();
