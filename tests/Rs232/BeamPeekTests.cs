@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Rs232
 {
-    /// <summary>R6: the BeamPeek profiler over the Ophir text protocol.</summary>
+    /// <summary>The BeamPeek profiler over the Ophir text protocol.</summary>
     public class BeamPeekTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Rs232
 {
-    /// <summary>R7: the acquisition board; its data sets arrive through the constructor's callback.</summary>
+    /// <summary>The acquisition board; its data sets arrive through the constructor's callback.</summary>
     public class BralaniaTests
     {
         readonly List<IBralaniaAtcaSerializer> m_results = new List<IBralaniaAtcaSerializer>();

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Rs232
 {
-    /// <summary>R1: listing ports, connecting by name or "Auto", disconnecting.</summary>
+    /// <summary>Listing ports, connecting by name or "Auto", disconnecting.</summary>
     public class PortsTests
     {
         [Fact]

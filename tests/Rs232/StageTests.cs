@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Talvovik.Tests.Rs232
 {
-    /// <summary>R3-R5: the BSQ stage, the GP stage and the robot against the stand-in device.</summary>
+    /// <summary>The BSQ stage, the GP stage and the robot against the stand-in device.</summary>
     public class StageTests
     {
         [Fact]
