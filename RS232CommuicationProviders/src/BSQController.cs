@@ -61,7 +61,7 @@ namespace RS232CommuicationProviders
         {
           byte[] buffer = new byte[1];
           m_rs232CommunicationProvider.ComPort.Read(buffer, 0, 1);
-          if (buffer[0] == 'O')
+          if (buffer[0] == RS232CommunicationProvider.ACK)
             return;
 
           byte[] buff = new byte[m_rs232CommunicationProvider.ComPort.BytesToRead];

@@ -51,7 +51,7 @@ namespace RS232CommuicationProviders
         {
           byte[] buffer = new byte[1];
           m_rs232CommunicationProvider.ComPort.Read(buffer, 0, 1);
-          if (buffer[0] == 'O')
+          if (buffer[0] == RS232CommunicationProvider.ACK)
             return;
 
           // A packet may arrive in pieces: its rest is awaited until no byte has come for

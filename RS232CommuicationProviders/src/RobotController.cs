@@ -66,7 +66,7 @@ namespace RS232CommuicationProviders
                 {
                     var buffer = new byte[1];
                     m_rs232CommunicationProvider.ComPort.Read(buffer, 0, 1);
-                    if (buffer[0] == 'O')// do not send
+                    if (buffer[0] == RS232CommunicationProvider.ACK)// do not send
                     {
                         return;
                     }
