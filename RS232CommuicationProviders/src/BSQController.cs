@@ -93,8 +93,7 @@ namespace RS232CommuicationProviders
         AtcaCommands.GET_FW_VERSION    // command
         ), 1);
       fds.Serialize();
-      string returnString = fds.GetData().ToString("N2");
-      return returnString;
+      return fds.GetData().ToString("N2");
     }
 
     /// <summary>

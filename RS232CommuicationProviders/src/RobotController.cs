@@ -104,9 +104,7 @@ namespace RS232CommuicationProviders
                 }
                 var serializer = new FloatDataSerializer(data, 1);
                 serializer.Serialize();
-                var ver = serializer.GetData();
-                var ret = $"{ver:N2}{add}";
-                return ret;
+                return $"{serializer.GetData():N2}{add}";
             }
             catch (RS232CommunicationProviderException ex)
             {
